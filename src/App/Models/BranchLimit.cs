@@ -1,0 +1,14 @@
+/*
+ * Branch limits: None (0, the default) or MoreThanOneRequired.
+ */
+namespace App.Models
+{
+	/// <summary>
+	/// Ограничение ветки
+	/// </summary>
+	public enum BranchLimit
+	{
+		None,
+		MoreThanOneRequired
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using App.Data;
+using Unity.Components.Events;
+
+namespace App.Views
+{
+  public class OutroComplexEffect : ComplexEffect
+  {
+    public override void Play(Action<bool> callback)
+    {
+      base.Play(callback);
+      _carousel.Enable();
+      _carousel.Play(CarouselType.OutroNormal);
+    }
+
+    protected override void OnCarouselDone()
+    {
+      _carousel.Disable();
+      EventHelper.Invoke(_callback, true);
+    }
+  }
+}

@@ -1,0 +1,39 @@
+/*
+ * Makes an object a collectible egg that is removed when clicked or when an AimTrigger on it
+ * reports entry. Collecting the last remaining egg puts the Egg/egg resource texture on its
+ * parent.
+ */
+using Unity.Components.Scene;
+using UnityEngine;
+
+public class Egg : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+        // The trigger's entry event runs the same code as a mouse click.
+        var o = Scene.GetOrCreate<AimTrigger>(gameObject);
+        o.OnEnter.AddListener((s) => { OnMouseDown(); });
+    }
+
+    void OnMouseDown()
+    {
+        var eggs = FindObjectsOfType<Egg>();
+        // Destroy takes effect at frame end, so this egg is still counted, and a length of 1 means
+        // it is the last one.
+        if (eggs.Length == 1 && transform.parent != null) {
+            // last egg clicked
+            var top = transform.parent.GetComponent<MeshRenderer>();
+            if (top != null) {
+                var resourceIsTrapped = Resources.Load("Egg/egg") as Texture2D;
+                if (resourceIsTrapped != null && top.material != null) {
+                    // Reading material gives the parent renderer its own material instance, so
+                    // only that renderer changes.
+                    top.material.mainTexture = resourceIsTrapped;
+                }
+            }
+        }
+
+        Destroy(gameObject);
+    }
+}

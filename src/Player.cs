@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Player : ActiveComponent
+{
+	void Start()
+	{
+	}
+
+	private void Update()
+	{
+
+	}
+
+
+}
