@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Unity.Components;
-using Unity.Components.Math;
 using Unity.Components.Logs;
 using Unity.Components.Scene;
 

@@ -10,7 +10,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using App.Assistant;
 using App.Controllers;
 using App.Data;
 using Unity.Components;
@@ -290,7 +289,7 @@ public class Assistant : ActiveComponent
         if (_actions.Contains(action))
             return false;
 
-        if (action.PlayFreq == DialogSequenceFreq.Everytime)
+        if (action.PlayFreq == DialogSequenceFreq.Always)
         {
             return true;
         }

@@ -19,7 +19,6 @@ using ResourcesManager;
 using GoogleDocs;
 using HTTP;
 using System.Collections;
-using Lang = Localization.TextResources;
 using System.IO;
 using Newtonsoft.Json;
 using App.Controllers;

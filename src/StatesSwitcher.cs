@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using App.Data;
-using Game.Controllers;
-using Game.Data;
-using Game.Logic;
 using UnityEngine;
-using Unity.Helpers;
-using Game.Models;
 using Unity.Components.Logs;
 
 public class StatesSwitcher : ActiveComponent

@@ -1,9 +1,7 @@
 using App.Data;
 using App.Models;
-using Game.Data;
 using System;
 using Unity.Components.Logs;
-using Unity.Helpers;
 using UnityEngine;
 using Unity.Components.Scene;
 

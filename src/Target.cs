@@ -1,7 +1,6 @@
 using System;
 using Unity;
 using Unity.Components;
-using Unity.Components.Collections;
 using Unity.Components.Events;
 using Unity.Components.Logs;
 using Unity.Components.Scene;

@@ -1,5 +1,4 @@
 using App.Data;
-using Profile.VideoPlayer.Service.Models;
 using UnityEngine;
 
 namespace App.Controllers

@@ -8,7 +8,6 @@
 using App.Controllers;
 using App.Data;
 using App.Models;
-using App.Models.GraphBuilders;
 using App.Views;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Unity.Components.Logs;
-using Unity.Components.Scene.Attributes;
 using UnityEngine;
 
 namespace App.Controllers
@@ -151,7 +150,7 @@ namespace App.Controllers
 				_view.RemoveFades();
 			}
 
-			_viewModel.PictureReady();
+			_viewModel.PictureReady.Invoke();
 		}
 
 		IEnumerator DoneState()
@@ -159,9 +158,9 @@ namespace App.Controllers
 			// fade out
 			if (!_view.IsFaded())
 			{
-				_viewModel.SceneFadeStarted();
+				_viewModel.SceneFadeStarted.Invoke();
 				yield return StartCoroutine(_view.PlayFadeOut(_staticData.Config.FadeLength));
-				_viewModel.SceneFadeded();
+				_viewModel.SceneFadeded.Invoke();
 			}
 
 			yield return new WaitForEndOfFrame();
@@ -235,7 +234,7 @@ namespace App.Controllers
 
 			if (!_view.IsFaded())
 			{
-				_viewModel.SceneFadeStarted();
+				_viewModel.SceneFadeStarted.Invoke();
 				yield return StartCoroutine(_view.PlayFadeOut(_staticData.Config.FadeLength));
 			}
 
@@ -255,7 +254,7 @@ namespace App.Controllers
 		{
 			if (!_view.IsFaded())
 			{
-				_viewModel.SceneFadeStarted();
+				_viewModel.SceneFadeStarted.Invoke();
 				yield return StartCoroutine(_view.PlayFadeOut(_staticData.Config.FadeLength));
 			}
 

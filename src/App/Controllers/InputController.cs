@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using App.Components;
 using App.Models;
 using Unity.Components.Logs;
 using Unity.Tools;

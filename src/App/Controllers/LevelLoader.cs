@@ -1,8 +1,6 @@
-using App.Components;
 using App.Models;
 using Unity.Components.Events;
 using Unity.Components.Logs;
-using Unity.Extras.ActiveComponents;
 using UnityEngine;
 
 namespace App.Controllers

@@ -170,6 +170,7 @@ namespace App.Controllers
                    m.ComplexitySet != null &&
                    m.ComplexitySet.Complexity == Complexity.Medium;
         }
+        public static bool IsBasicNode(Model m, int row) { return !m.MetaModel.Tree.Data.SpecialObjects.ContainsKey(row); } // a row that holds no special object
 
 		public static int GetRowSize(Model m, MetaTree tree, int lineIndex)
 		{

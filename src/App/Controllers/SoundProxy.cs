@@ -1,5 +1,3 @@
-using Game.Logic;
-using Game.Models;
 using Unity.Components.SoundsManager;
 using Unity.Components.SoundsManager.Tools;
 using App.Models;

@@ -39,6 +39,9 @@ public class StaticData
 	public StaticData() {
 		Texts = new List<Text>();
 		Items = new List<ItemData>();
+		MetaObjectsRollPool = new List<MetaObjectPoolItem>(); Assistant = new List<AssistantAction>(); Carousel = new List<CarouselItem>(); Dialogs = new List<Dialog>();
+		RacingScores = new List<ScoreItem>(); ComplexitySets = new List<ComplexitySet>(); MetaObjects = new List<MetaObjectData>();
+		RacingParams = new List<RacingGenerationParams>(); TreeParams = new List<TreeGenerationParams>(); RacingDistributions = new List<RacingObjectDistribution>();
 	}
 
 
@@ -84,7 +87,7 @@ public class StaticData
 		foreach ( var set in ComplexitySets ) { // в сетах по именам подставляем обратившиеся ссылки на параметры, им неоткуда больше взяться
 			toSets.TryGetValue( set.TreeParamsName, out set.TreeParams );
 			racingParamsDict.TryGetValue( set.RacingParamsName, out set.RacingParams );
-			racingDistrDict.TryGetValue( set.RacingParamsName, out set.RacingObjectDistribution );
+			racingDistrDict.TryGetValue( set.RacingObjectDistributionName, out set.RacingObjectDistribution );
 		}
 
 		_items = new Dictionary<ItemType, ItemData>();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using App.Data;
 using Unity.Components.Events;
-using App.Controller;
 using Unity.Components.Logs;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using App.Models;
 using Unity.Components.Events;
 using Unity.Components.Logs;
-using Unity.Components.Misc;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -68,7 +67,7 @@ namespace App.Views
         return null;
       }
       var resourse = "Carousel/" + item.ToLowerInvariant();
-      return Resources.Load<Sprite>(resourse);
+      return UnityEngine.Resources.Load<Sprite>(resourse);
     }
 
     private string GetCurrentText()

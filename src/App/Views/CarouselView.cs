@@ -7,6 +7,7 @@ using Unity.Components.Logs;
 using Unity.Components.Scene;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 namespace App.Views
 {

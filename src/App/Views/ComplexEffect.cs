@@ -1,7 +1,6 @@
 using Unity.Components.Events;
 using Unity.Components.Logs;
 using Unity.Components.Scene;
-using Unity.Components.SubScenes;
 using UnityEngine;
 using UnityEngine.UI;
 using Scene = Unity.Components.Scene.Scene;

@@ -53,7 +53,7 @@ namespace App.Views
 
       switch (ce)
       {
-        case ComplexEffectType.IntroComics:
+        case ComplexEffectType.Intro:
         {
           _player = gameObject.Create<IntroComplexEffect>();
           break;

@@ -109,8 +109,8 @@ namespace App.Controllers.Meta
         {
             yield return new WaitForSeconds(2);
             _viewModel.AssistantEvent.Invoke(
-                    win ? AssistantEvent.GameWinned
-                        : AssistantEvent.GameFailed);
+                    win ? AssistantEvent.Win
+                        : AssistantEvent.Fail);
         }
 
         protected override void OnACDisabled()

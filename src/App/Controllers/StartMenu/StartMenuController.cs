@@ -10,8 +10,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Unity.Components.SoundsManager;
 using Unity.Components.SoundsManager.Tools;
-using Unity.Helpers;
-using UnityEngine.SceneManagement;
 using Models = App.Models;
 
 namespace App.Controllers.StartMenu
@@ -22,7 +20,7 @@ namespace App.Controllers.StartMenu
 		StartMenuView _startMenuView;
 
 		[SceneBind("ImportantMessage", true)]
-		private Text _message;
+		private UnityEngine.UI.Text _message;
 
 		private IAudioSourceController _ambient;
 

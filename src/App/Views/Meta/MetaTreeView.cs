@@ -9,6 +9,7 @@ using Unity.Components.Scene;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Utils;
+using SoundsManager = Unity.Components.SoundsManager;
 
 namespace App.Views.Meta
 {

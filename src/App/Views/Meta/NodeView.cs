@@ -313,7 +313,7 @@ namespace App.Views.Meta
 		private void UpdateDome(bool active){
 			if (active) {
 				if (_domeActive != null) {
-					SoundsManager.Sound.PlayUI (SoundConfig.OrganelleHover);
+					Unity.Components.SoundsManager.Sound.PlayUI (SoundConfig.OrganelleHover);
 				}
 				ActivateDome (_domeActive);
 			} else {

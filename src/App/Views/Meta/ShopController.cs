@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using App.Models;
 using Unity.Components;
 using Unity.Components.Logs;
-using Unity.SceneBinding;
 using UnityEngine;
 using UnityEngine.UI;
 using App.Controllers;
@@ -24,7 +23,7 @@ namespace App.Views.Meta
         private Collider _buttonCollider;
 
         [SceneBind("BottomButton/Button/Name")]
-        private Text _name;
+        private UnityEngine.UI.Text _name;
 
         [SceneBind("ShopScreen", true)]
         private ShopView _shopView;

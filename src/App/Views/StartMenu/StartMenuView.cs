@@ -7,6 +7,7 @@ using Unity.Components.Events;
 using Localization;
 using App.Data;
 using App.Controllers;
+using Text = UnityEngine.UI.Text;
 
 namespace App.Views.StartMenu
 {

@@ -1,8 +1,8 @@
 /*
  * Events that hold their listeners only through weak references, so registering a handler does not
- * keep its target object alive. Each WeakHandler splits a delegate into its MethodInfo and its
- * target, both held weakly. The WeakEvent classes keep these in a linked list, and Invoke calls,
- * through reflection, every handler whose target and method are still reachable. The three
+ * keep its target object alive. Each WeakHandler splits a delegate into its MethodInfo, held
+ * strongly, and its target, held weakly. The WeakEvent classes keep these in a linked list, and
+ * Invoke calls, through reflection, every handler whose target is still reachable. The three
  * variants differ only in how many arguments they pass. Handlers whose target has been collected
  * stay in the list and are skipped on each Invoke until Clear or RemoveListener drops them.
  */
@@ -16,41 +16,41 @@ namespace Unity.Components.Events
     using Debug = UnityEngine.Debug;
 
     /// <summary>
-    /// Holds the delegate's method and target weakly; the delegate itself is not kept, so nothing
-    /// here roots the listener object.
+    /// Holds the delegate's method strongly and its target weakly; the delegate itself is not kept,
+    /// so nothing here roots the listener object.
     /// </summary>
     public class WeakHandler
     {
-        public WeakReference Method;
+        public MethodInfo Method;
         public WeakReference Object;
 
         public WeakHandler(Action a)
         {
-            Method = new WeakReference(a.Method);
+            Method = a.Method;
             Object = new WeakReference(a.Target);
         }
     }
 
     public class WeakHandler<T>
     {
-        public WeakReference Method;
+        public MethodInfo Method;
         public WeakReference Object;
 
         public WeakHandler(Action<T> a)
         {
-            Method = new WeakReference(a.Method);
+            Method = a.Method;
             Object = new WeakReference(a.Target);
         }
     }
 
     public class WeakHandler<T1, T2>
     {
-        public WeakReference Method;
+        public MethodInfo Method;
         public WeakReference Object;
 
         public WeakHandler(Action<T1, T2> a)
         {
-            Method = new WeakReference(a.Method);
+            Method = a.Method;
             Object = new WeakReference(a.Target);
         }
     }
@@ -106,7 +106,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in _listeners)
             {
-                if (!weakHandler.Object.IsAlive || !weakHandler.Method.IsAlive)
+                if (!weakHandler.Object.IsAlive)
                 {
                     continue;
                 }
@@ -116,7 +116,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in invokeList)
             {
-                MethodInfo t = weakHandler.Method.Target as MethodInfo;
+                MethodInfo t = weakHandler.Method;
                 // Called through reflection with no arguments; an exception thrown by the handler
                 // arrives wrapped in a TargetInvocationException and stops the remaining handlers.
                 t.Invoke(weakHandler.Object.Target, null);
@@ -162,7 +162,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in _listeners)
             {
-                if (!weakHandler.Object.IsAlive || !weakHandler.Method.IsAlive)
+                if (!weakHandler.Object.IsAlive)
                 {
                     continue;
                 }
@@ -172,7 +172,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in invokeList)
             {
-                MethodInfo t = weakHandler.Method.Target as MethodInfo;
+                MethodInfo t = weakHandler.Method;
                 // The argument is boxed into an object array; the same snapshot and reflection
                 // rules as the parameterless Invoke apply.
                 t.Invoke(weakHandler.Object.Target, new object[] { a });
@@ -218,7 +218,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in _listeners)
             {
-                if (!weakHandler.Object.IsAlive || !weakHandler.Method.IsAlive)
+                if (!weakHandler.Object.IsAlive)
                 {
                     continue;
                 }
@@ -228,7 +228,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in invokeList)
             {
-                MethodInfo t = weakHandler.Method.Target as MethodInfo;
+                MethodInfo t = weakHandler.Method;
                 // Arguments are passed in declaration order as a two-element array.
                 t.Invoke(weakHandler.Object.Target, new object[] { a1, a2 });
             }
