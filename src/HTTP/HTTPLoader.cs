@@ -1,6 +1,6 @@
 /*
  * Makes HTTP GET requests for the component's owner. A request runs in the background, and a
- * coroutine looks each frame whether it is done, so the callback always comes during a frame with
+ * coroutine looks each frame whether it is done (each such frame lasting at least its real time), so the callback always comes during a frame with
  * the body and true, or, when the server cannot be reached or answers with an error status, with
  * the error text and false.
  */
@@ -33,6 +33,8 @@ namespace HTTP
             var task = Fetch(url);
             while (!task.IsCompleted)
             {
+                // a frame lasts its real time while the request is in flight, as on a device
+                task.Wait(TimeSpan.FromSeconds(Time.unscaledDeltaTime));
                 yield return null;
             }
 

@@ -51,7 +51,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void ResetLevels() { _levels = null; loadedLevel = 0; loadedLevelName = ""; }
+        internal static void ResetLevels() { _levels = null; loadedLevel = 0; loadedLevelName = ""; Resources.Forget(); }
 
         public static void Quit() { Engine.RequestQuit(); }
 
@@ -101,6 +101,8 @@ namespace UnityEngine
         public static Func<string, Type, Object> AssetLoader = LoadFile;
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        internal static void Forget() { _cache.Clear(); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
