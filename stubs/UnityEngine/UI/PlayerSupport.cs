@@ -32,18 +32,18 @@ namespace UnityEngine.EventSystems
         {
             foreach (var root in Engine.AllSceneObjects().Where(g => g.transform.parent == null).ToList())
                 if (root.activeInHierarchy && root.GetComponentsInChildren(typeof(Canvas), true).Length > 0)
-                    foreach (var line in Walk(root, root.name, 0)) yield return line;
+                    foreach (var line in Walk(root, root.name)) yield return line;
         }
 
-        static IEnumerable<string> Walk(GameObject go, string path, int depth)
+        static IEnumerable<string> Walk(GameObject go, string path)
         {
             var canvas = go.GetComponent<Canvas>();
             if (canvas != null && !canvas.enabled) yield break;
             var shown = Show(go);
-            if (shown != null) yield return new string(' ', depth * 2) + path + shown;
+            if (shown != null) yield return path + shown;
             foreach (Transform c in go.transform)
                 if (c.gameObject.activeSelf)
-                    foreach (var line in Walk(c.gameObject, path + "/" + c.gameObject.name, depth + 1)) yield return line;
+                    foreach (var line in Walk(c.gameObject, path + "/" + c.gameObject.name)) yield return line;
         }
 
         static string Show(GameObject go)
@@ -66,7 +66,8 @@ namespace UnityEngine.EventSystems
 
         static T Live<T>(GameObject go) where T : Behaviour
         {
-            return go.GetComponents<T>().FirstOrDefault(c => c.enabled);
+            // a graphic faded out to nothing is not seen
+            return go.GetComponents<T>().FirstOrDefault(c => c.enabled && !(c is Graphic g && g.color.a <= 0f));
         }
     }
 }
