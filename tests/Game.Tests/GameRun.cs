@@ -14,11 +14,13 @@ public sealed class GameRun
 
     public GameRun(string scene = null, bool editor = false, bool keepSaves = false)
     {
-        var prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs.json");
+        var prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId + ".json");
         Environment.SetEnvironmentVariable("GAME_PREFS_FILE", prefs);
         if (!keepSaves && File.Exists(prefs)) File.Delete(prefs);
         PlayerPrefs.Reload();
         Engine.Reset();
+        // what a fresh process of the player starts with
+        ActiveComponent.ResetGeneralComponents();
         OVRSwitcher.LastSwitchedState = OVRSwitcher.VRSwitchState.NotSwitched;
         Application.isEditor = editor;
         Debug.Sink = (t, m) => _log.WriteLine(m);
@@ -44,4 +46,24 @@ public sealed class GameRun
     }
 
     public string Screen() { return Do("show"); }
+
+    /// <summary>Points the game at a copy of the Assets folder of this process's own, for a test
+    /// that changes what the game reads or writes there; Dispose points it back.</summary>
+    public sealed class AssetsCopy : IDisposable
+    {
+        readonly string _original = Application.dataPath;
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-assets-" + Environment.ProcessId);
+
+        public AssetsCopy()
+        {
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+            foreach (var dir in Directory.GetDirectories(_original, "*", SearchOption.AllDirectories))
+                Directory.CreateDirectory(dir.Replace(_original, Folder));
+            foreach (var file in Directory.GetFiles(_original, "*", SearchOption.AllDirectories))
+                File.Copy(file, file.Replace(_original, Folder));
+            Application.dataPath = Folder;
+        }
+
+        public void Dispose() { Application.dataPath = _original; Directory.Delete(Folder, true); }
+    }
 }

@@ -19,7 +19,7 @@ public class SheetsTests
         return port;
     }
 
-    static string SheetsFolder { get { return Path.Combine(Application.dataPath, "..", "stubs", "GoogleSheets", "sheets"); } }
+    static readonly string SheetsFolder = Path.Combine(Application.dataPath, "..", "stubs", "GoogleSheets", "sheets");
 
     [Fact]
     public void InTheEditorTheGameStartsOnTheSheetsServedOnLoopback()
@@ -50,9 +50,9 @@ public class SheetsTests
     {
         string url = "http://127.0.0.1:" + FreePort() + "/";
         Environment.SetEnvironmentVariable("GOOGLE_SHEETS_URL", url);
-        var cache = ResourcesManager.Resources.GetNotBakedPath("data", "json");
-        try
+        using (new GameRun.AssetsCopy())
         {
+            var cache = ResourcesManager.Resources.GetNotBakedPath("data", "json");
             using (new SheetsServer(SheetsFolder, url))
             {
                 Engine.Reset();
@@ -64,10 +64,6 @@ public class SheetsTests
 
             new GameRun();
             Assert.Equal("Cached expert", TextResources.GetString("Extreme_complexity"));
-        }
-        finally
-        {
-            File.Delete(cache);
         }
     }
 }

@@ -24,30 +24,12 @@ public class StartTests
     [Fact]
     public void WithoutTheDataFileTheGameLaunchesOnDefaultData()
     {
-        var copy = Path.Combine(Path.GetTempPath(), "game-tests-nodata");
-        if (Directory.Exists(copy)) Directory.Delete(copy, true);
-        CopyTree(Application.dataPath, copy);
-        File.Delete(Path.Combine(copy, "Resources", "data.json"));
-        var assets = Application.dataPath;
-        Application.dataPath = copy;
-        try
+        using (var assets = new GameRun.AssetsCopy())
         {
+            File.Delete(Path.Combine(assets.Folder, "Resources", "data.json"));
             var run = new GameRun();
             Assert.True(run.RunUntil(() => GameRun.Model != null && GameRun.Model.State == ScenarioState.StartMenu));
             Assert.Contains("loading static data...fail", run.Log);
         }
-        finally
-        {
-            Application.dataPath = assets;
-        }
-    }
-
-    static void CopyTree(string from, string to)
-    {
-        foreach (var dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-            Directory.CreateDirectory(dir.Replace(from, to));
-        Directory.CreateDirectory(to);
-        foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            File.Copy(file, file.Replace(from, to));
     }
 }

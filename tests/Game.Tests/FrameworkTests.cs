@@ -1,0 +1,194 @@
+// The project's own framework as the game uses it: scene binding, state controllers, weak events
+// and the A* path over a GraphController's children.
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using App.Controllers;
+using App.Data;
+using App.Models;
+using Unity.Components.Scene;
+using UnityEngine;
+using UnityEngine.UI;
+using Unity.Utils;
+using Text = UnityEngine.UI.Text;
+using Xunit;
+
+public class FrameworkTests
+{
+#pragma warning disable CS0649 // the binding fixtures are filled by reflection
+    class ViewBindings
+    {
+        [SceneBind("Head/Main Camera")] public Camera Camera;
+        [SceneBind("Head/Main Camera", true)] public ScreenEffect Effect;
+        [SceneBind("CameraUI")] public Canvas InactiveCanvas;
+        [SceneBind] public GraphController ByType;
+        [SceneBind] public SplineNode Created;
+        [SceneBind("Nowhere")] public Canvas Missing;
+    }
+
+    class ScreenBindings
+    {
+        [SceneBind("Panel/Score")] public Text Score;
+        [SceneBind("HUD/Score", false, true)] public Text GlobalScore;
+        [SceneBind(false)] public Image Icon;
+    }
+
+#pragma warning restore CS0649
+
+    class State : StateController
+    {
+        public int Inits, Enables, Disables;
+        protected override void OnInit() { Inits++; }
+        protected override void OnACEnabled() { Enables++; }
+        protected override void OnACDisabled() { Disables++; }
+        public void Finish() { FireStateDone(); }
+    }
+
+    class Listener
+    {
+        public static int DeadCalls;
+        public int Changes;
+        public ScenarioState State;
+        public Item Item;
+        public StateController Done;
+        public void OnChanged() { Changes++; }
+        public void OnState(ScenarioState o, ScenarioState n) { State = n; }
+        public void OnItem(Item i) { Item = i; }
+        public void OnDone(StateController s) { Done = s; }
+        public void OnDead() { DeadCalls++; }
+    }
+
+    [Fact]
+    public void SceneBind_finds_nested_paths_inactive_objects_and_types_and_creates_what_is_missing()
+    {
+        Engine.Reset();
+        var head = new GameObject("Head");
+        head.transform.parent = new GameObject("Player").transform;
+        var cameraObject = new GameObject("Main Camera");
+        cameraObject.transform.parent = head.transform;
+        var camera = cameraObject.AddComponent<Camera>();
+        var ui = new GameObject("CameraUI");
+        var canvas = ui.AddComponent<Canvas>();
+        ui.SetActive(false);
+        var graph = new GameObject("graph").AddComponent<GraphController>();
+
+        var b = new ViewBindings();
+        var bound = SceneBindContainer.BindObjects(b);
+
+        Assert.Same(camera, b.Camera);
+        Assert.Same(cameraObject, b.Effect.gameObject);
+        Assert.Same(canvas, b.InactiveCanvas);
+        Assert.Same(graph, b.ByType);
+        Assert.Same(Scene.DefaultComponentsBase, b.Created.gameObject);
+        Assert.Null(b.Missing);
+        Assert.Equal(5, bound.Count);
+    }
+
+    [Fact]
+    public void SceneBind_under_a_base_looks_inside_it_unless_told_to_search_globally()
+    {
+        Engine.Reset();
+        var screen = new GameObject("RacingEndScreen");
+        var panel = new GameObject("Panel");
+        panel.transform.parent = screen.transform;
+        var score = new GameObject("Score");
+        score.transform.parent = panel.transform;
+        var inner = score.AddComponent<Text>();
+        var icon = panel.AddComponent<Image>();
+        screen.SetActive(false);
+        var hudScore = new GameObject("Score");
+        hudScore.transform.parent = new GameObject("HUD").transform;
+        var outer = hudScore.AddComponent<Text>();
+
+        var b = new ScreenBindings();
+        SceneBindContainer.BindObjects(b, screen.transform);
+
+        Assert.Same(inner, b.Score);
+        Assert.Same(outer, b.GlobalScore);
+        Assert.Same(icon, b.Icon);
+    }
+
+    [Fact]
+    public void StateController_inits_once_and_finishes_only_while_enabled()
+    {
+        Engine.Reset();
+        var s = new GameObject("state").AddComponent<State>();
+        var l = new Listener();
+
+        s.Init(); // as Controller.OnInit: Init, Disable, then listen for StateDone
+        Assert.True(s.IsEnabled);
+        s.Disable();
+        s.StateDone.AddListener(l.OnDone);
+        s.Init();
+        Assert.Equal(1, s.Inits);
+        Assert.Equal(1, s.Disables);
+        Assert.False(s.IsEnabled);
+
+        s.Finish();
+        Assert.Null(l.Done);
+
+        s.Enable();
+        Assert.True(s.IsEnabled);
+        Assert.True(s.IsVisualUpdateRequired);
+        Assert.Equal(1, s.Enables);
+        s.Finish();
+        Assert.Same(s, l.Done);
+    }
+
+    // Subscribes from another frame, as the game's OnInit methods do, so no delegate is left on
+    // the test's stack; the listener nobody keeps is collectable.
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static void Listen(Model m, Listener l)
+    {
+        m.Changed.AddListener(l.OnChanged);
+        m.StateChanged.AddListener(l.OnState);
+        m.ItemAddedEvent.AddListener(l.OnItem);
+        m.Changed.AddListener(new Listener().OnDead);
+    }
+
+    [Fact]
+    public void WeakEvent_calls_live_listeners_after_a_collection_and_skips_collected_ones()
+    {
+        var m = new Model();
+        var l = new Listener();
+        Listen(m, l);
+        Listener.DeadCalls = 0;
+
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+
+        m.UpdateState(ScenarioState.Racing);
+        var item = new Item();
+        m.ItemAddedEvent.Invoke(item);
+
+        Assert.Equal(ScenarioState.Racing, l.State);
+        Assert.Equal(1, l.Changes);
+        Assert.Same(item, l.Item);
+        Assert.Equal(0, Listener.DeadCalls);
+        GC.KeepAlive(l);
+    }
+
+    [Fact]
+    public void AStar_through_GraphController_takes_the_shortest_way_not_the_fewest_hops()
+    {
+        Engine.Reset();
+        var graph = new GameObject("graph").AddComponent<GraphController>();
+        Func<float, float, GraphNode> add = (x, y) =>
+        {
+            var go = new GameObject("p");
+            go.transform.parent = graph.transform;
+            go.transform.position = new Vector3(x, y, 0);
+            return go.AddComponent<GraphNode>();
+        };
+        var a = add(0, 0); var high = add(5, 5); var c = add(3, -1); var e = add(7, -1); var d = add(10, 0);
+        var lone = add(0, 20);
+        a.OutLinks.Add(high); high.OutLinks.Add(d);        // two hops, 14.1 long
+        a.OutLinks.Add(c); c.OutLinks.Add(e); e.OutLinks.Add(d); // three hops, 10.3 long
+        graph.TryBuildGraph(); // as the editor's gizmo pass does; GetPath(GraphNode, GraphNode) reads Node before building
+
+        Assert.Equal(new[] { a, c, e, d }, graph.GetPath(a, d).Select(n => n.DataNode));
+        Assert.Equal(new[] { d, e, c, a }, graph.GetPath(d, a).Select(n => n.DataNode));
+        Assert.Null(graph.GetPath(a, lone));
+    }
+}
