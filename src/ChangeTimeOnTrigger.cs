@@ -29,7 +29,7 @@ public class ChangeTimeOnTrigger : MonoBehaviour
     {
         if (_switching)
         {
-            Time.timeScale = Mathf.MoveTowards(Time.timeScale, TimeValue, Time.deltaTime*Speed);
+            Time.timeScale = Mathf.MoveTowards(Time.timeScale, TimeValue, Time.unscaledDeltaTime*Speed);
             if (Time.timeScale == TimeValue)
             {
                 _switching = false;

@@ -38,6 +38,8 @@ public class CreepWavesController : MonoBehaviour
 
     void Start()
     {
+        if (_spline == null && GetComponent<SplineWidget>() != null)
+            _spline = GetComponent<SplineWidget>().Spline;
         if (_spline == null)
         {
             Log.DataAssert("Unable to init creeps without sprite");

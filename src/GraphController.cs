@@ -269,6 +269,7 @@ public class GraphController : MonoBehaviour
 
     public Node[] GetPath(GraphNode from, GraphNode to)
     {
+        TryBuildGraph();
         if (from != null && to != null)
         {
             return GetPath(from.Node, to.Node);

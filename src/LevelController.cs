@@ -40,7 +40,7 @@ public class LevelController : MonoBehaviour
 
     public Spline Spline
     {
-        get { return _spline; }
+        get { return _spline ?? (_spline = GetComponent<SplineWidget>().Spline); }
     }
 
     void Update()

@@ -52,12 +52,12 @@ public class StatesSwitcher : ActiveComponent
 
     void Update()
     {
-        Init();
+        TryToInit();
     }
 
     void Start()
     {
-        Init();
+        TryToInit();
     }
 
 }

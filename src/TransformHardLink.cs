@@ -12,8 +12,8 @@ public class TransformHardLink : MonoBehaviour
 	{
 	    if (Parent == null) return;
 
-        transform.position = transform.position + _lastPos - Parent.position;
-        transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles + _lastRot - Parent.rotation.eulerAngles);
+        transform.position = transform.position - _lastPos + Parent.position;
+        transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles - _lastRot + Parent.rotation.eulerAngles);
         _lastPos = Parent.position;
 	    _lastRot = Parent.rotation.eulerAngles;
 	}

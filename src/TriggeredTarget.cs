@@ -77,7 +77,6 @@ public class TriggeredTarget : MonoBehaviour
 
             if (Progress >= 1f)
             {
-                _holdLength = -1f;
                 ActivationCompleted.Invoke(this);
                 StopActivation();
             }

@@ -37,8 +37,8 @@ namespace Utils.Splines {
         /// </summary>
         private float _tension = 0.5f;
         /// <summary>
-        /// Written only by the open rebuild, as 1 plus the straight distances between the nodes it
-        /// visits. The closed rebuild leaves it unchanged.
+        /// Written only by the open rebuild, as 1 plus the straight distances between neighbouring
+        /// nodes. The closed rebuild leaves it unchanged.
         /// </summary>
         private float _length = 1;
         private bool _closed = true;
@@ -344,15 +344,10 @@ namespace Utils.Splines {
             int count = _nodes.Count - 1;
             _length = 1;
             int index1, index2, index3, index4;
-            Transform transformPrev = null;
 
             for (int i = 0; i < count; i ++)
             {
-                if (transformPrev != null)
-                {
-                    _length += Vector3.Distance(transformPrev.position, _nodes[i].position);
-                }
-                transformPrev = _nodes[i];
+                _length += Vector3.Distance(_nodes[i].position, _nodes[i + 1].position);
 
                 index2 = i;
                 index1 = Mathf.Clamp(i - 1, 0, count);

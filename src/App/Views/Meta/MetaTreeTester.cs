@@ -34,7 +34,7 @@ namespace App.Views.Meta
 
             var sd = Program.LoadStaticData();
 
-            InitGeneralComponents(null, null, null, null, sd);
+            InitGeneralComponents(new Model(), null, null, null, sd);
 
             _metaGen.Init();
 
@@ -42,6 +42,7 @@ namespace App.Views.Meta
             Params = tgp;
             Log.Debug("starting with params {0}", tgp.Name);
             Tree = MetaTreeGenerator.Generate();
+            _model.MetaModel.Tree = Tree;
             if (tgp.MaxRows < 4)
             {
                 MetaTreeGenerator.AddRow(Tree, 1);
