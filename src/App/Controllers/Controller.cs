@@ -20,6 +20,8 @@ namespace App.Controllers
 		[SceneBind] Meta.MetaGameController _meta;
 		[SceneBind] Racing.RacingController _racing;
 		[SceneBind] AchievementsController _achievement;
+		[SceneBind] LogicEvents.LogicEventsManager _logicEvents;
+		[SceneBind] PlayerTimeReporter _playerTime;
 
 		Dictionary<Data.ScenarioState, StateController> _sceneControllers = new Dictionary<Data.ScenarioState, StateController>();
 		bool _started;
@@ -30,6 +32,8 @@ namespace App.Controllers
 			SceneBindContainer.BindObjects(this);
 
 			_assistant.Init();
+			_logicEvents.Init();
+			_playerTime.Init();
 			_analyticsController.Init();
 			_pause.Init();
 			_input.Init();

@@ -82,7 +82,7 @@ namespace App.Controllers.LogicEvents
 
     public class LogicEventsManager : ActiveComponent
     {
-        DialogsController _dialogs;
+        [SceneBind] DialogsController _dialogs;
         List<LogicEvent> _activeEvents = new List<LogicEvent>();
 
         private ScenarioState _state;
@@ -93,6 +93,7 @@ namespace App.Controllers.LogicEvents
         
         protected override void OnInit()
         {
+            SceneBindContainer.BindObjects(this);
             _activeEvents.AddRange(FindObjectsOfType<LogicEvent>());
             Log.Debug("GameStateEvents init, {0} events found", _activeEvents.Count);
             _model.StateChanged.AddListener(ScenarioStateChanged);
