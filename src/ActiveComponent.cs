@@ -2,7 +2,8 @@
  * Base of the game's components. The model, view, controller, view model and static data of the
  * running game are shared by every component through protected statics, set once per launch by
  * InitGeneralComponents. Init runs OnInit once and leaves the component enabled; Enable and
- * Disable switch IsEnabled and call OnACEnabled and OnACDisabled, which subclasses override.
+ * Disable switch IsEnabled and call OnACEnabled and OnACDisabled, which subclasses override; a
+ * component already disabled is not disabled again.
  */
 using App.Controllers;
 using App.Data;
@@ -70,6 +71,9 @@ public class ActiveComponent : MonoBehaviour
 
     public virtual void Disable()
     {
+        if (!IsEnabled)
+            return;
+
         IsEnabled = false;
         OnACDisabled();
     }
