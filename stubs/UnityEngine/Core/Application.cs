@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public static bool isEditor { get; set; }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static int loadedLevel { get; private set; }
         public static string loadedLevelName { get; private set; } = "";
 
@@ -80,7 +79,6 @@ namespace UnityEngine
             if (additive) return;
             loadedLevelName = Path.GetFileNameWithoutExtension(file);
             loadedLevel = Math.Max(0, Levels.IndexOf(loadedLevelName));
-            Time.LevelLoadTime = Time.time;
             Engine.Broadcast("OnLevelWasLoaded", loadedLevel);
         }
     }
@@ -165,7 +163,6 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static string GetString(string key) { string v; return Values.TryGetValue(key, out v) ? v : ""; }
         public static void SetString(string key, string value) { Values[key] = value; }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values)); }
 
         /// <summary>Forgets what was read, so the file is read again (a new run of the player).</summary>

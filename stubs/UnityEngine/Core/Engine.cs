@@ -99,12 +99,6 @@ namespace UnityEngine
 
         static object Default(Type t) { return t.IsValueType ? Activator.CreateInstance(t) : null; }
 
-        internal static void SendMessage(GameObject go, string message, object arg)
-        {
-            foreach (var c in go.Components.ToArray())
-                if (c is MonoBehaviour && !c.IsDestroyed) Send(c, message, arg, arg != null);
-        }
-
         /// <summary>Sends a message to every live script in the loaded levels.</summary>
         public static void Broadcast(string message, object arg = null)
         {
@@ -157,7 +151,7 @@ namespace UnityEngine
                     else if (b.Awoken && b.enabled)
                     {
                         Send(b, "OnDisable");
-                        StopCoroutines(b as MonoBehaviour, x => true);
+                        StopCoroutines(b as MonoBehaviour);
                     }
                 }
             }
@@ -174,10 +168,10 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             if (owner == null) return;
-            foreach (var c in _coroutines.Where(c => c.Owner == (object)owner && which(c)).ToArray())
+            foreach (var c in _coroutines.Where(c => c.Owner == (object)owner).ToArray())
             {
                 c.Done = true;
                 _coroutines.Remove(c);
@@ -267,7 +261,7 @@ namespace UnityEngine
                 if (b.enabled && c.gameObject.activeInHierarchy) Send(b, "OnDisable");
                 Send(b, "OnDestroy");
             }
-            if (c is MonoBehaviour mb) StopCoroutines(mb, x => true);
+            if (c is MonoBehaviour mb) StopCoroutines(mb);
             c.IsDestroyed = true;
         }
 
@@ -279,8 +273,9 @@ namespace UnityEngine
             Time.Advance(FrameTime);
             foreach (var b in _toStart.ToArray())
             {
+                if (b.IsDestroyed || b.Started) { _toStart.Remove(b); continue; }
+                if (!b.isActiveAndEnabled) continue; // starts when it is first enabled
                 _toStart.Remove(b);
-                if (b.IsDestroyed || b.Started || !b.isActiveAndEnabled) { if (!b.IsDestroyed && !b.Started) _toStart.Add(b); continue; }
                 b.Started = true;
                 Send(b, "Start");
             }

@@ -51,8 +51,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         internal void SetActiveSilently(bool value) { _active = value; }
 
         public void SetActive(bool value)
@@ -98,11 +96,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            return Components.FirstOrDefault(c => !c.IsDestroyed && c.GetType().Name == type);
-        }
-
         public T[] GetComponents<T>() { return Components.Where(c => !c.IsDestroyed && c is T).Cast<T>().ToArray(); }
 
         public Component[] GetComponents(Type type) { return Components.Where(c => !c.IsDestroyed && type.IsInstanceOfType(c)).ToArray(); }
@@ -132,10 +125,6 @@ namespace UnityEngine
 
         // inside a prefab template the inactive flag of the root does not hide its children
         internal bool IsTemplateTree { get { return transform.root.gameObject.IsTemplate && _active; } }
-
-        public void SendMessage(string method) { Engine.SendMessage(this, method, null); }
-
-        public void SendMessage(string method, object value) { Engine.SendMessage(this, method, value); }
 
         public static GameObject Find(string name) { return Engine.FindByPath(name, false); }
 

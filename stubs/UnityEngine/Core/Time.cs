@@ -11,13 +11,9 @@ namespace UnityEngine
         public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float fixedDeltaTime { get { return Engine.FrameTime; } }
         public static float realtimeSinceStartup { get; private set; }
-        public static float unscaledTime { get { return realtimeSinceStartup; } }
-        public static float timeSinceLevelLoad { get { return time - LevelLoadTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        internal static float LevelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -26,7 +22,7 @@ namespace UnityEngine
             time += dt * timeScale;
         }
 
-        internal static void Reset() { time = 0; realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; LevelLoadTime = 0; }
+        internal static void Reset() { time = 0; realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -40,31 +36,24 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
         static readonly bool[] _mouseDown = new bool[3];
         static readonly List<Touch> _touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
-        public static bool anyKey { get { return _held.Count > 0 || _down.Count > 0; } }
-        public static bool anyKeyDown { get { return _down.Count > 0; } }
+        public static bool anyKey { get { return _down.Count > 0; } }
         public static Touch[] touches { get { return _touches.ToArray(); } }
         public static int touchCount { get { return _touches.Count; } }
-        public static Touch GetTouch(int i) { return _touches[i]; }
 
-        public static bool GetKey(KeyCode key) { return _held.Contains(key) || _down.Contains(key); }
+        public static bool GetKey(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButtonDown(int button) { return _mouseDown[button]; }
-        public static bool GetMouseButton(int button) { return _mouseDown[button]; }
         public static float GetAxis(string name) { float v; return _axes.TryGetValue(name, out v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { return GetAxis(name); }
         public static string[] GetJoystickNames() { return new string[0]; }
 
         /// <summary>The player's 'key' command: the key is down for the next frame.</summary>
         public static void PressKey(KeyCode key) { _down.Add(key); }
-        public static void HoldKey(KeyCode key, bool held) { if (held) _held.Add(key); else _held.Remove(key); }
         public static void SetAxis(string name, float value) { _axes[name] = value; }
         public static void PressMouse(int button, Vector3 position) { mousePosition = position; _mouseDown[button] = true; }
         public static void SetTouches(params Touch[] touches) { _touches.Clear(); _touches.AddRange(touches); }

@@ -67,27 +67,19 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        readonly string _layer;
         readonly int _hash;
         readonly float _length, _normalizedTime;
 
-        internal AnimatorStateInfo(string layer, int hash, float length, float normalizedTime)
+        internal AnimatorStateInfo(int hash, float length, float normalizedTime)
         {
-            _layer = layer; _hash = hash; _length = length; _normalizedTime = normalizedTime;
+            _hash = hash; _length = length; _normalizedTime = normalizedTime;
         }
 
         /// <summary>The hash of "Layer.state".</summary>
         public int nameHash { get { return _hash; } }
-        public int fullPathHash { get { return _hash; } }
         public float length { get { return _length; } }
         /// <summary>Time in the state in lengths of it: 1 when it has played once.</summary>
         public float normalizedTime { get { return _normalizedTime; } }
-
-        /// <summary>True for the state's name, alone or as "Layer.state".</summary>
-        public bool IsName(string name)
-        {
-            return _hash != 0 && name != null && (Animator.Hash(name) == _hash || Animator.Hash(_layer + "." + name) == _hash);
-        }
     }
 
     public class Animator : Behaviour, Playback.ITicking
@@ -172,8 +164,8 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             State s;
-            if (!_layers.TryGetValue(layerIndex, out s)) return new AnimatorStateInfo(LayerNames[layerIndex], 0, 1f, 0f);
-            return new AnimatorStateInfo(LayerNames[layerIndex], s.Hash, s.Length, s.Length > 0f ? s.Time / s.Length : 1f);
+            if (!_layers.TryGetValue(layerIndex, out s)) return new AnimatorStateInfo(0, 1f, 0f);
+            return new AnimatorStateInfo(s.Hash, s.Length, s.Length > 0f ? s.Time / s.Length : 1f);
         }
 
         bool Playback.ITicking.Tick()

@@ -19,7 +19,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float pitch { get; set; } = 1f;
         public float volume { get; set; } = 1f;
-        public bool mute { get; set; }
 
         /// <summary>The play position in seconds.</summary>
         public float time { get { return _time; } set { _time = value; } }

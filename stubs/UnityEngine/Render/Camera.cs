@@ -42,46 +42,6 @@ namespace UnityEngine
 
         public void Render() { }
 
-        float TanHalf { get { return (float)Math.Tan(fieldOfView * Math.PI / 360.0); } }
-        static float Aspect { get { return (float)Screen.width / Screen.height; } }
-
-        /// <summary>x, y from 0 to 1 across the view, z the distance in front of the camera.</summary>
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            var l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float t = TanHalf;
-            return new Vector3(0.5f + 0.5f * l.x / (l.z * t * Aspect), 0.5f + 0.5f * l.y / (l.z * t), l.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var v = WorldToViewportPoint(position);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-        }
-
-        Vector3 ViewDirection(float vx, float vy)
-        {
-            float t = TanHalf;
-            return new Vector3((2f * vx - 1f) * t * Aspect, (2f * vy - 1f) * t, 1f);
-        }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            return new Ray(transform.position, transform.rotation * ViewDirection(position.x, position.y));
-        }
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            return ViewportPointToRay(new Vector3(position.x / Screen.width, position.y / Screen.height, 0f));
-        }
-
-        /// <summary>The point under a screen position at position.z in front of the camera.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            var d = ViewDirection(position.x / Screen.width, position.y / Screen.height);
-            return transform.position + transform.rotation * (d * position.z);
-        }
-
 #pragma warning disable CA2255 // the stand-in hooks itself into the frame loop when first loaded
         [ModuleInitializer]
 #pragma warning restore CA2255

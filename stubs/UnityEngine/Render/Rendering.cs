@@ -135,13 +135,6 @@ namespace UnityEngine
             Pixels[i] = B(color.r); Pixels[i + 1] = B(color.g); Pixels[i + 2] = B(color.b); Pixels[i + 3] = B(color.a);
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1);
-            int i = (y * width + x) * 4;
-            return new Color(Pixels[i] / 255f, Pixels[i + 1] / 255f, Pixels[i + 2] / 255f, Pixels[i + 3] / 255f);
-        }
-
         static byte B(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
 
         public void Apply() { }
