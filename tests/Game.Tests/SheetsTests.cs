@@ -33,6 +33,7 @@ public class SheetsTests
             Assert.Contains("google sheets: 13 sheets loaded", run.Log);
             Assert.Contains("loading static data...ok", run.Log);
             Assert.Equal("Expert", TextResources.GetString("Extreme_complexity"));
+            Assert.DoesNotContain("Exception", run.Log); // nothing ran ahead of the launch while the sheets loaded
         }
     }
 
@@ -43,6 +44,7 @@ public class SheetsTests
         var run = new GameRun(editor: true);
         Assert.True(run.RunUntil(() => GameRun.Model != null, 10f));
         Assert.Contains("loading static data...fail", run.Log);
+        Assert.DoesNotContain("Exception", run.Log);
     }
 
     [Fact]

@@ -221,6 +221,9 @@ namespace App.Controllers.Racing
 
         private void Update()
         {
+            if (!IsInited)
+                return;
+
             if (_racer != null && _racer.IsMoving)
             {
                 _viewModel.IsMoving = true;
