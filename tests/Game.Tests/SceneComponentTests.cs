@@ -155,6 +155,9 @@ public class SceneComponentTests
         run.Do("wait 1.2");
         Near(new Vector3(30, 10, 0), Engine.FindByPath("Linked", false).transform.position);
         Near(new Vector3(23, 0, 50), Engine.FindByPath("Blended", false).transform.position);
+        run.Do("key F9", "key F10"); // F10's list is left unset in the level: the engine loads it empty
+        Assert.Null(Engine.FindByPath("UI/ToggledByF9", false));
+        Assert.DoesNotContain("Exception", run.Log);
 
         // the editor's tools: collect the difference of two layouts, then switch between them
         var a = new GameObject("A").transform;
@@ -172,5 +175,29 @@ public class SceneComponentTests
         sync.Source = a;
         sync.Sync();
         Near(Vector3.zero, b.Find("Lamp").localPosition);
+    }
+
+    [Fact]
+    public void MetaTreeViewDebug_builds_its_own_map_in_the_metagame_level_and_removes_itself_elsewhere()
+    {
+        var run = Load("metagame");
+        run.Do("wait 5"); // the flight to the root
+        var tree = GameRun.Model.MetaModel.Tree;
+        int rows = tree.Rows.Count;
+        var next = tree.Rows[tree.RootNodeLineIndex + 1][0];
+        var view = Object.FindObjectsOfType<App.Views.Meta.NodeView>().First(v => v.Node == next);
+        run.Do("click " + view.name, "wait 5");
+        Assert.Same(next, tree.RootNode);
+        Assert.Equal(rows + 1, tree.Rows.Count);
+        Assert.DoesNotContain("Exception", run.Log);
+
+        var other = Path.Combine(Path.GetTempPath(), "other-level-" + System.Environment.ProcessId + ".json");
+        File.Copy(Path.Combine(Application.dataPath, "..", "tests", "Game.Tests", "Scenes", "metagame.json"), other, true);
+        run = new GameRun(other);
+        run.Do("wait 0.5");
+        File.Delete(other);
+        Assert.Empty(Object.FindObjectsOfType<App.Views.Meta.MetaTreeViewDebug>());
+        Assert.Null(GameRun.Model); // it never started
+        Assert.DoesNotContain("Exception", run.Log);
     }
 }

@@ -74,11 +74,14 @@ namespace UnityEngine
         {
             string file = File.Exists(name) ? name : Path.Combine(dataPath, "Scenes", name + ".json");
             if (!File.Exists(file)) { Debug.LogError("Level '" + name + "' couldn't be loaded"); return; }
-            if (!additive) Engine.UnloadLevel();
-            var roots = SceneFile.Build(File.ReadAllText(file), false);
+            if (!additive)
+            {
+                Engine.UnloadLevel();
+                loadedLevelName = Path.GetFileNameWithoutExtension(file);
+                loadedLevel = Math.Max(0, Levels.IndexOf(loadedLevelName));
+            }
+            SceneFile.Build(File.ReadAllText(file), false);
             if (additive) return;
-            loadedLevelName = Path.GetFileNameWithoutExtension(file);
-            loadedLevel = Math.Max(0, Levels.IndexOf(loadedLevelName));
             Engine.Broadcast("OnLevelWasLoaded", loadedLevel);
         }
     }

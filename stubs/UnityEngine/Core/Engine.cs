@@ -115,6 +115,7 @@ namespace UnityEngine
         internal static Component CreateComponent(Type type, GameObject go)
         {
             var c = (Component)Activator.CreateInstance(type, true);
+            if (type.Assembly != typeof(Object).Assembly) SceneFile.EmptyLists(c);
             c.Attach(go);
             return c;
         }
@@ -230,6 +231,12 @@ namespace UnityEngine
             _pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 
+        // destroyed before its first frame: it never starts
+        static bool Doomed(Behaviour b)
+        {
+            return _pendingDestroys.Any(d => (d.Key == (Object)b || d.Key == (Object)b.gameObject) && d.Value <= Time.time + 1e-5f);
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj.IsDestroyed) return;
@@ -273,7 +280,7 @@ namespace UnityEngine
             Time.Advance(FrameTime);
             foreach (var b in _toStart.ToArray())
             {
-                if (b.IsDestroyed || b.Started) { _toStart.Remove(b); continue; }
+                if (b.IsDestroyed || b.Started || Doomed(b)) { _toStart.Remove(b); continue; }
                 if (!b.isActiveAndEnabled) continue; // starts when it is first enabled
                 _toStart.Remove(b);
                 b.Started = true;
