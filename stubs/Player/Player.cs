@@ -1,6 +1,8 @@
 // Stand-in for the engine's player: loads the first level (or the one given with --scene), runs
 // the frame loop and feeds input from commands read on standard input, one per line:
-//   wait <seconds> | key <KeyCode> | axis <name> <value> | click <path> | tap | gaze [<path>] | show | quit
+//   wait <seconds> | key <KeyCode> | axis <name> <value> | touch [<x> <y>] | click <path> | tap | tilt
+//   | gaze [<path>] | show | quit
+// The end of the commands quits as 'quit' does.
 // Options: --scene <file>, --editor (runs as in the engine's editor), --download-static-data
 // (the editor's call of Program.DownloadStaticData, then the player stops).
 using System;
@@ -36,6 +38,7 @@ namespace PlayerHost
             {
                 if (!Execute(line, Console.Out)) break;
             }
+            Application.Quit();
             Engine.Run(0f);
             return 0;
         }
@@ -65,6 +68,11 @@ namespace PlayerHost
                 case "axis":
                     Input.SetAxis(parts[1], float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture));
                     break;
+                case "touch":
+                    // one finger held at a screen point (pixels) until 'touch' without one lifts it
+                    if (parts.Length > 2) Input.SetTouches(new Touch { position = new Vector2(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture)) });
+                    else Input.SetTouches();
+                    break;
                 case "click":
                     var target = Engine.FindByPath(arg, false);
                     if (target == null) { output.WriteLine("no active object " + arg); break; }
@@ -76,6 +84,10 @@ namespace PlayerHost
                     // a tap on the phone's screen, which the headset SDK also reports as its trigger
                     Input.PressMouse(0, new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
                     Cardboard.SDK.Trigger();
+                    Engine.Frame();
+                    break;
+                case "tilt":
+                    Cardboard.SDK.Tilt();
                     Engine.Frame();
                     break;
                 case "gaze":

@@ -197,11 +197,9 @@ public class FlowTests
     {
         var run = new GameRun();
         Assert.True(run.RunUntil(() => M != null && M.State == ScenarioState.StartMenu));
-        Input.SetTouches(new Touch());
-        run.Do("wait 1");
+        run.Do("touch 960 540", "wait 1");
         Assert.Contains("VRSwitch [image] fill", run.Screen());
-        run.Do("wait 1.5");
-        Input.SetTouches();
+        run.Do("wait 1.5", "touch");
         Assert.True(OVRSwitcher.IsVRModeEnabled());
 
         var shots = Path.GetFullPath(Path.Combine(Application.dataPath, "..", "screenshots"));

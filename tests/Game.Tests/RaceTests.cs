@@ -79,9 +79,7 @@ public class RaceTests
             run.Do("axis Horizontal 1", "wait 1", "axis Horizontal 0");
             Assert.Equal(a + 18.75f, racer.Angle, 1); // sense 0.25 x rotation speed 1.25 a frame
             a = racer.Angle;
-            Input.SetTouches(new Touch { position = new Vector2(Screen.width * 0.25f, 0) });
-            run.Do("wait 1");
-            Input.SetTouches();
+            run.Do("touch 480 540", "wait 1", "touch");
             Assert.Equal(a - 9.375f, racer.Angle, 1); // a touch on the left half steers left, by half
             a = racer.Angle;
             head.localRotation = Quaternion.Euler(0, 0, 41); // half way from the 12 to the 70 degree bound
@@ -94,8 +92,7 @@ public class RaceTests
         }
         finally
         {
-            Input.SetAxis("Horizontal", 0);
-            Input.SetTouches();
+            run.Do("axis Horizontal 0", "touch");
         }
     }
 
