@@ -332,6 +332,7 @@ namespace UnityEngine
             _roots.Clear(); _coroutines.Clear(); _pendingDestroys.Clear(); _toStart.Clear(); _endOfFrame.Clear();
             QuitRequested = false;
             Time.Reset();
+            Random.Reset();
             Input.EndFrame();
             Application.ResetLevels();
         }

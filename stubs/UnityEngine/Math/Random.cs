@@ -5,7 +5,10 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static readonly System.Random _random = new System.Random(12345);
+        static System.Random _random = new System.Random(12345);
+
+        /// <summary>A fresh start of the player starts the numbers over.</summary>
+        internal static void Reset() { _random = new System.Random(12345); }
 
         /// <summary>0..1, both ends included.</summary>
         public static float value { get { return (float)(_random.Next(0x1000001) / (double)0x1000000); } }
