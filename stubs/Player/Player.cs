@@ -59,18 +59,18 @@ namespace PlayerHost
             switch (parts[0])
             {
                 case "wait":
-                    Engine.Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+                    Engine.Run(Number(parts[1]));
                     break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1]));
                     Engine.Frame();
                     break;
                 case "axis":
-                    Input.SetAxis(parts[1], float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture));
+                    Input.SetAxis(parts[1], Number(parts[2]));
                     break;
                 case "touch":
                     // one finger held at a screen point (pixels) until 'touch' without one lifts it
-                    if (parts.Length > 2) Input.SetTouches(new Touch { position = new Vector2(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture)) });
+                    if (parts.Length > 2) Input.SetTouches(new Touch { position = new Vector2(Number(parts[1]), Number(parts[2])) });
                     else Input.SetTouches();
                     break;
                 case "click":
@@ -106,6 +106,8 @@ namespace PlayerHost
             }
             return !Engine.QuitRequested;
         }
+
+        static float Number(string text) { return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture); }
 
         /// <summary>Turns the head so that the main camera looks at the object's collider (or
         /// the object), or straight up, away from everything, when no path is given.</summary>
