@@ -280,9 +280,10 @@ namespace UnityEngine
             Time.Advance(FrameTime);
             foreach (var b in _toStart.ToArray())
             {
-                if (b.IsDestroyed || b.Started || Doomed(b)) { _toStart.Remove(b); continue; }
+                if (b.IsDestroyed || b.Started) { _toStart.Remove(b); continue; }
                 if (!b.isActiveAndEnabled) continue; // starts when it is first enabled
                 _toStart.Remove(b);
+                if (Doomed(b)) continue;
                 b.Started = true;
                 Send(b, "Start");
             }

@@ -5,10 +5,11 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random _random = new System.Random(12345);
+        const int Seed = 12345;
+        static System.Random _random = new System.Random(Seed);
 
         /// <summary>A fresh start of the player starts the numbers over.</summary>
-        internal static void Reset() { _random = new System.Random(12345); }
+        internal static void Reset() { _random = new System.Random(Seed); }
 
         /// <summary>0..1, both ends included.</summary>
         public static float value { get { return (float)(_random.Next(0x1000001) / (double)0x1000000); } }
