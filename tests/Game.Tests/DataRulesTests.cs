@@ -109,6 +109,27 @@ public class DataRulesTests : IDisposable
     }
 
     [Fact]
+    public void A_double_fog_and_virus_row_gets_two_different_nodes_each()
+    {
+        var sd = LoadData();
+        var p = sd.GetSet(Complexity.Extreme).TreeParams;
+        p.FogChanceOnStandardObject = p.FogChanceOnSpecialObject = p.VirusNoFogChance = p.VirusWithFogChance = 1;
+        p.SecondFogChance = p.SecondVirusChance = .05f;
+        p.VirusStartIndex = p.FogStartIndex; // row 3 draws two fogs and two viruses
+        for (int i = 0; i < 20; i++)
+        {
+            MetaDataGenerator generator;
+            var m = NewGame(sd, Complexity.Extreme, out generator);
+            var tree = m.MetaModel.Tree;
+            while (tree.Rows.Count < 4)
+                MetaTreeGenerator.AddRow(tree, Logic.GetRowSize(m, tree, tree.Rows.Count));
+            generator.FillMetaData(3);
+            Assert.Equal(2, tree.Rows[3].Count(n => n.MetaObject.WithFog));
+            Assert.Equal(2, tree.Rows[3].Count(n => n.MetaObject.WithVirus));
+        }
+    }
+
+    [Fact]
     public void Purchase_takes_the_price_only_when_it_can_be_paid()
     {
         var sd = LoadData();

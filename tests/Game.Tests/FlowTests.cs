@@ -166,6 +166,15 @@ public class FlowTests
         Assert.True(Probe.ViewModel.IsTransitionAllowed);
     }
 
+    [Fact]
+    public void A_skipped_dialog_ends_its_sequence_and_the_next_line_is_not_shown()
+    {
+        var run = ToMap();
+        Assert.True(run.RunUntil(() => Subtitles(run, "Introduction_1"), 5));
+        run.Do("key JoystickButton1");
+        Assert.False(run.RunUntil(() => Subtitles(run, "Introduction_2"), 3));
+    }
+
     static bool Subtitles(GameRun run, string dialog)
     {
         return run.Screen().Contains("Subtitles: \"" + TextResources.GetString(dialog) + "\"");
@@ -179,6 +188,10 @@ public class FlowTests
         objects.Add(JObject.Parse("{'path': 'Player/__Player__', 'components': [{'type': 'Animator', 'StateLengths': [{'Name': 'main', 'Length': 600}]}]}"));
         objects.Add(JObject.Parse("{'path': 'Player/Hint', 'components': [{'type': 'LogicEvent', 'DisplayName': 'map hint', 'StartDialog': 'ShopHowTo_1', 'EndDialog': ''," +
             "'StateCondition': {'Active': true, 'StateRequired': 'MetaStrategy'}, 'TimeCondition': {'Active': true, 'MainAnimTimeRequired': 4}}]}"));
+        objects.Add(JObject.Parse("{'path': 'Player/Scored', 'components': [{'type': 'LogicEvent', 'DisplayName': 'scored', 'StartDialog': 'Finish_1', 'EndDialog': ''," +
+            "'LastSegmentScoreCondition': {'Active': true, 'ScoreAtLastSegmentRequired': 2}}]}"));
+        objects.Add(JObject.Parse("{'path': 'Player/Stars', 'components': [{'type': 'LogicEvent', 'DisplayName': 'three stars', 'StartDialog': 'Win_1', 'EndDialog': ''," +
+            "'StarCondition': {'Active': true, 'MinStarCount': 3, 'MaxStarCount': 3}}]}"));
         var file = Path.Combine(Path.GetTempPath(), "flow-logic-events.json");
         File.WriteAllText(file, level.ToString());
 
@@ -190,6 +203,21 @@ public class FlowTests
         ToMap(run);
         Assert.True(run.RunUntil(() => Subtitles(run, "ShopHowTo_1"), 2));
         Assert.Contains("executing logic event 'map hint'", run.Log);
+
+        // the race's score and the game's stars, as the racing and map controllers set them
+        Assert.DoesNotContain("'scored'", run.Log);
+        M.ScoreValue = 2;
+        Assert.Contains("executing logic event 'scored'", run.Log);
+        EndGame(run, true);
+        Assert.Contains("executing logic event 'three stars'", run.Log);
+
+        // a manager destroyed with its level hears the model no more
+        var manager = Object.FindObjectOfType<App.Controllers.LogicEvents.LogicEventsManager>();
+        Object.Destroy(manager);
+        GameObject.Find("Scored").GetComponent<App.Controllers.LogicEvents.LogicEvent>().enabled = true;
+        run.Do("wait 0.1");
+        M.ScoreValue = 3;
+        Assert.Equal(2, run.Log.Split("executing logic event 'scored'").Length);
     }
 
     [Fact]

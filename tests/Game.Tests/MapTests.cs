@@ -148,7 +148,7 @@ public class MapTests
         Race(run);
         M.Resources.Time = 8; // 8 s left after the race; landing on the virus takes 5 more
         Assert.True(run.RunUntil(() => Shown("MetaStatus"))); // the steps of the way, once back
-        Assert.Contains("MetaStatus/Status", run.Screen());
+        Assert.True(run.RunUntil(() => run.Screen().Contains("MetaStatus/Status: \"2/4\""), 5)); // the row reached
         Assert.True(run.RunUntil(() => Shown("ShopScreen")));
         Assert.Contains("meta object with virus", run.Log);
         Assert.Equal(3, M.Resources.Time);
@@ -167,5 +167,12 @@ public class MapTests
         Assert.DoesNotContain("ShopScreen", run.Do("click ShopScreen/Item2/CloseButton", "wait 1", "show"));
         Assert.True(run.RunUntil(() => App.Views.SingleView.Locked == null, 30)); // the map's how-to may play first
         Assert.Contains("ShopScreen/Item2/Name: \"Lucky find\"", run.Do("click BottomButton/Button", "wait 1", "show"));
+
+        // a root with three items offers two of any of them
+        var tree = M.MetaModel.Tree;
+        var items = tree.RootNode.MetaObject.Data.Items;
+        items.Add(tree.Rows.SelectMany(row => row).SelectMany(n => n.MetaObject.Data.Items).First(i => !items.Contains(i)));
+        var offered = Enumerable.Range(0, 10).SelectMany(i => { tree.OnRootUpdated.Invoke(); return M.MetaModel.AvailableItems.Select(a => a.Data); }).ToList();
+        Assert.Contains(items[2], offered);
     }
 }

@@ -60,10 +60,26 @@ public class RaceTests
         Assert.Equal(r.ObstacleHitCount + r.SpeedMissCount, r.FailsCount);
         Assert.Equal(Logic.CalculateRacingScore(r.FailsCount, r.BonusesGathered, r.TotalBonuses, set.RacingParams), r.Score);
         Assert.InRange(r.Score, 1, 3);
+        Assert.Equal(r.Score, GameRun.Model.ScoreValue); // the last segment's score, for logic events
         Assert.Equal(GameRun.Model.Resources.Points, r.EndPoints);
         Assert.True(r.EndPoints >= r.StartPoints + set.RacingParams.PointsPerSession);
         Assert.Equal(1, GameRun.Model.FinishedGameplayStepsCount);
         Assert.Same(step.Node, GameRun.Model.MetaModel.Tree.RootNode);
+    }
+
+    [Fact]
+    public void On_a_pipe_that_turns_up_to_its_end_the_generator_places_no_slot_past_the_end_zone()
+    {
+        var run = ToTheMap();
+        Go(run);
+        MovingRacer(run);
+        var pipe = Object.FindObjectOfType<Utils.Splines.Pipes.Pipe>();
+        var set = GameRun.Model.ComplexitySet;
+        pipe.Spline.AngleThreshold = 0; // no flat part: every slot is nudged on to the end
+        var generating = System.Threading.Tasks.Task.Run(() =>
+            Object.FindObjectOfType<RacingGenerator>().Generate(set.RacingParams, null, set.RacingObjectDistribution, pipe));
+        Assert.True(generating.Wait(10000));
+        Assert.Empty(generating.Result.LogicItems);
     }
 
     [Fact]

@@ -136,6 +136,11 @@ namespace App.Controllers
 					{
 						yield return StartCoroutine(Wait(d.Duration));
 					}
+
+					if (_isInterrupted)
+					{
+						break;
+					}
 				}
 				else
 				{

@@ -283,7 +283,7 @@ namespace App.Controllers
 		{
 			if(r != null)
 				r.Add(points, time, reason);
-			return false;
+			return r != null;
 		}
 		public static int GetItemsCount(Model m, ItemType type)
 		{

@@ -262,9 +262,9 @@ namespace App.Controllers
             var angleShot = Vector3.Angle(forward, pos);
             var side = Vector3.Cross(forward, pos).y > 0 ? 1 : -1;
             proj.RotationSpeed = side * angleShot / GenerationParams.ProjectileAngleDecrease;
-            proj.T = robj.T + 0.1f * proj.Speed / Pipe.Spline.Length;
             proj.LifeTime = GenerationParams.ProjectileLifetime;
             proj.Speed = GetSpeed() + GenerationParams.ProjectileSpeedAdd;
+            proj.T = robj.T + 0.1f * proj.Speed / Pipe.Spline.Length;
             proj.IsSelfDriven = true;
             proj.PipeRacer = this;
             proj.StartMoving();

@@ -242,15 +242,18 @@ namespace App.Controllers
             {
                 float t = spawnPoint / spLength;
                 var pos = _spline.GetPointFromCache(t);
-                // A slot off a flat part is nudged forward by tick until it lands on one;
-                // skipCount counts the nudges for the debug log.
-                while (!_spline.IsFlatPart(pos.Angle))
+                // A slot off a flat part is nudged forward by tick until it lands on one, or
+                // reaches the end zone, where no slot is placed; skipCount counts the nudges for
+                // the debug log.
+                while (!_spline.IsFlatPart(pos.Angle) && spawnPoint < spLength - zoneEndLen)
                 {
                     skipCount++;
                     spawnPoint += tick;
                     t = spawnPoint / spLength;
                     pos = _spline.GetPointFromCache(t);
                 }
+                if (spawnPoint >= spLength - zoneEndLen)
+                    break;
 
                 
                 var o = new Models.RacingObject();

@@ -98,10 +98,13 @@ namespace App.Controllers.LogicEvents
             Log.Debug("GameStateEvents init, {0} events found", _activeEvents.Count);
             _model.StateChanged.AddListener(ScenarioStateChanged);
             _model.PlayerTimeChanged.AddListener(TimeChanged);
+            _model.ScoreValueChanged.AddListener(ScoreChanged);
+            _model.GameResultsCalculated.AddListener(StarsCountChanged);
             _subscribed = true;
         }
-        private void StarsCountChanged()
+        private void StarsCountChanged(App.Models.GameResults result)
         {
+            _starsCount = result.Score;
             TryToExecuteEvents();
         }
         private void TimeChanged()
@@ -112,6 +115,7 @@ namespace App.Controllers.LogicEvents
         }
         private void ScoreChanged()
         {
+            _score = _model.ScoreValue;
             TryToExecuteEvents();
         }
         private void ScenarioStateChanged(ScenarioState old, ScenarioState value)
@@ -180,6 +184,10 @@ namespace App.Controllers.LogicEvents
         {
             if (_subscribed)
             {
+                _model.StateChanged.RemoveListener(ScenarioStateChanged);
+                _model.PlayerTimeChanged.RemoveListener(TimeChanged);
+                _model.ScoreValueChanged.RemoveListener(ScoreChanged);
+                _model.GameResultsCalculated.RemoveListener(StarsCountChanged);
                 _subscribed = false;
             }
         }

@@ -390,7 +390,7 @@ namespace App.Controllers.Meta
                     }
                     var proceed = Random.value < chance;
 
-                    if (proceed)
+                    if (proceed && !node.MetaObject.WithVirus)
                     {
                         node.MetaObject.WithVirus = true;
                         fogCounter += 1;
@@ -434,7 +434,7 @@ namespace App.Controllers.Meta
                     }
                     var proceed = Random.value < chance;
 
-                    if (proceed)
+                    if (proceed && !node.MetaObject.WithFog)
                     {
                         node.MetaObject.WithFog = true;
                         fogCounter += 1;

@@ -15,6 +15,7 @@ namespace App.Controllers.Racing
             var racings = GetComponentsInChildren<RacingGameObject>();
             Items.Clear();
             Items.AddRange(racings);
+            LogicItems.Clear();
             
             foreach (var racingGameObject in racings)
             {

@@ -282,6 +282,7 @@ namespace App.Controllers.Racing
             Log.Debug("racing done: score={0} fails={1} bonuses={2}/{3}", 
                 result.Score,
                 result.FailsCount, result.BonusesGathered, result.TotalBonuses);
+            _model.ScoreValue = result.Score;
             
             Logic.ApplyRacingResults(_model, result);
 

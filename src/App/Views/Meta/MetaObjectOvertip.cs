@@ -158,7 +158,7 @@ namespace App.Views.Meta
 
             _itemIndex++;
 
-            _itemIndex = _itemIndex % _itemsToShow.Count;
+            _itemIndex = _itemsToShow.Count == 0 ? 0 : _itemIndex % _itemsToShow.Count;
         }
 
         protected override void OnACEnabled()

@@ -61,7 +61,7 @@ namespace App.Views.Meta
             {
                 SingleView.Locked = null;
             }
-            base.OnACEnabled();
+            base.OnACDisabled();
         }
 
         private void TrySetData(int total)
@@ -195,7 +195,7 @@ namespace App.Views.Meta
                 yield return new WaitForEndOfFrame();
             }
 
-            UpdateText(_currentIndex, _images.Length);
+            UpdateText(_indexToDraw, _images.Length);
         }
 
         private Vector3 GetA3DPosition(int index)

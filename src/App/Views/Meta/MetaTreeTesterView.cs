@@ -84,7 +84,7 @@ namespace App.Views.Meta
 	            {
 	                if (_m2v.ContainsKey(n.Destination))
 	                {
-	                    nodeView.Next.Add(_m2v[n.Destination]);
+	                    nodeView.Next.TryAdd(_m2v[n.Destination]);
 	                }
 	            }
 	        }
@@ -98,6 +98,7 @@ namespace App.Views.Meta
 	        foreach (var nodeView in Nodes)
 	        {
 	            var click = Scene.GetOrCreate<ClickableObject>(nodeView.gameObject);
+	            click.OnClick.RemoveListener(OnClick);
 	            click.OnClick.AddListener(OnClick);
 	        }
 	    }

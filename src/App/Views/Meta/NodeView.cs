@@ -75,6 +75,10 @@ namespace App.Views.Meta
 			}
 
 			Node.MetaObject.Updated.RemoveListener(OnDataUpdated);
+			if (_viewModel != null)
+			{
+				_viewModel.RedrawMetaObjectRequest.RemoveListener(Redraw);
+			}
 			DestroyLines ();
 		}
 

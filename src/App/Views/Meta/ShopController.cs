@@ -123,7 +123,7 @@ namespace App.Views.Meta
                 int c = Mathf.Min(2, items.Count);
                 var usedIndecies = new List<int>();
                 while (usedIndecies.Count < c)
-                    usedIndecies.TryAdd(Random.Range(0, c));
+                    usedIndecies.TryAdd(Random.Range(0, items.Count));
 
                 usedIndecies.Sort((x, y) => x - y);
                 foreach (int i in usedIndecies)
