@@ -46,8 +46,9 @@ public class FrameworkTests
 
     class Listener
     {
-        public static int DeadCalls;
+        public static int DeadCalls, StaticCalls;
         public int Changes;
+        public Listener Next;
         public ScenarioState State;
         public Item Item;
         public StateController Done;
@@ -56,6 +57,8 @@ public class FrameworkTests
         public void OnItem(Item i) { Item = i; }
         public void OnDone(StateController s) { Done = s; }
         public void OnDead() { DeadCalls++; }
+        public static void OnStatic() { StaticCalls++; }
+        public void OnDropNext() { Next = null; GC.Collect(); } // the collection comes while it runs
     }
 
     [Fact]
@@ -170,6 +173,44 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void WeakEvent_calls_a_static_listener_until_it_is_removed()
+    {
+        var m = new Model();
+        Listener.StaticCalls = 0;
+        m.Changed.AddListener(Listener.OnStatic);
+        m.Update();
+        m.Changed.RemoveListener(Listener.OnStatic);
+        m.Update();
+
+        Assert.Equal(1, Listener.StaticCalls);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static void ListenInTurn(Model m, Listener first, Listener last)
+    {
+        first.Next = new Listener();
+        m.Changed.AddListener(first.OnDropNext);
+        m.Changed.AddListener(first.Next.OnDead);
+        m.Changed.AddListener(last.OnChanged);
+    }
+
+    [Fact]
+    public void WeakEvent_skips_a_listener_collected_while_an_earlier_one_runs_and_calls_the_rest()
+    {
+        var m = new Model();
+        var first = new Listener();
+        var last = new Listener();
+        ListenInTurn(m, first, last);
+        Listener.DeadCalls = 0;
+
+        m.Update();
+
+        Assert.Equal(0, Listener.DeadCalls);
+        Assert.Equal(1, last.Changes);
+        GC.KeepAlive(first);
+    }
+
+    [Fact]
     public void AStar_through_GraphController_takes_the_shortest_way_not_the_fewest_hops()
     {
         Engine.Reset();
@@ -191,4 +232,5 @@ public class FrameworkTests
         Assert.Equal(new[] { d, e, c, a }, graph.GetPath(d, a).Select(n => n.DataNode));
         Assert.Null(graph.GetPath(a, lone));
     }
+
 }

@@ -2,9 +2,10 @@
  * Events that hold their listeners only through weak references, so registering a handler does not
  * keep its target object alive. Each WeakHandler splits a delegate into its MethodInfo, held
  * strongly, and its target, held weakly. The WeakEvent classes keep these in a linked list, and
- * Invoke calls, through reflection, every handler whose target is still reachable. The three
- * variants differ only in how many arguments they pass. Handlers whose target has been collected
- * stay in the list and are skipped on each Invoke until Clear or RemoveListener drops them.
+ * Invoke calls, through reflection, every static handler and every handler whose target is still
+ * reachable. The three variants differ only in how many arguments they pass. Handlers whose target
+ * has been collected, even during the same Invoke, stay in the list and are skipped on each Invoke
+ * until Clear or RemoveListener drops them.
  */
 namespace Unity.Components.Events
 {
@@ -73,9 +74,9 @@ namespace Unity.Components.Events
         }
 
         /// <summary>
-        /// Matches on the target object alone, so if two methods of one instance are registered,
-        /// the first in list order is removed whichever method was passed; at most one entry is
-        /// removed per call.
+        /// Matches on the target object alone (a static handler on its method), so if two methods of
+        /// one instance are registered, the first in list order is removed whichever method was
+        /// passed; at most one entry is removed per call.
         /// </summary>
         public void RemoveListener(Action a)
         {
@@ -83,7 +84,8 @@ namespace Unity.Components.Events
             WeakHandler itemToRemove = null;
             foreach (var weakHandler in _listeners)
             {
-                if (weakHandler.Object.IsAlive && weakHandler.Object.Target == inst)
+                if (weakHandler.Method.IsStatic ? weakHandler.Method == a.Method
+                    : weakHandler.Object.IsAlive && weakHandler.Object.Target == inst)
                 {
                     itemToRemove = weakHandler;
                     break;
@@ -106,7 +108,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in _listeners)
             {
-                if (!weakHandler.Object.IsAlive)
+                if (!weakHandler.Method.IsStatic && !weakHandler.Object.IsAlive)
                 {
                     continue;
                 }
@@ -117,9 +119,14 @@ namespace Unity.Components.Events
             foreach (var weakHandler in invokeList)
             {
                 MethodInfo t = weakHandler.Method;
+                object target = weakHandler.Object.Target;
+                if (target == null && !t.IsStatic)
+                {
+                    continue; // collected since the snapshot, e.g. during an earlier handler
+                }
                 // Called through reflection with no arguments; an exception thrown by the handler
                 // arrives wrapped in a TargetInvocationException and stops the remaining handlers.
-                t.Invoke(weakHandler.Object.Target, null);
+                t.Invoke(target, null);
             }
         }
     }
@@ -144,7 +151,8 @@ namespace Unity.Components.Events
             WeakHandler<T> itemToRemove = null;
             foreach (var weakHandler in _listeners)
             {
-                if (weakHandler.Object.IsAlive && weakHandler.Object.Target == inst)
+                if (weakHandler.Method.IsStatic ? weakHandler.Method == a.Method
+                    : weakHandler.Object.IsAlive && weakHandler.Object.Target == inst)
                 {
                     itemToRemove = weakHandler;
                     break;
@@ -162,7 +170,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in _listeners)
             {
-                if (!weakHandler.Object.IsAlive)
+                if (!weakHandler.Method.IsStatic && !weakHandler.Object.IsAlive)
                 {
                     continue;
                 }
@@ -173,9 +181,14 @@ namespace Unity.Components.Events
             foreach (var weakHandler in invokeList)
             {
                 MethodInfo t = weakHandler.Method;
+                object target = weakHandler.Object.Target;
+                if (target == null && !t.IsStatic)
+                {
+                    continue; // collected since the snapshot, e.g. during an earlier handler
+                }
                 // The argument is boxed into an object array; the same snapshot and reflection
                 // rules as the parameterless Invoke apply.
-                t.Invoke(weakHandler.Object.Target, new object[] { a });
+                t.Invoke(target, new object[] { a });
             }
         }
     }
@@ -200,7 +213,8 @@ namespace Unity.Components.Events
             WeakHandler<T1, T2> itemToRemove = null;
             foreach (var weakHandler in _listeners)
             {
-                if (weakHandler.Object.IsAlive && weakHandler.Object.Target == inst)
+                if (weakHandler.Method.IsStatic ? weakHandler.Method == a.Method
+                    : weakHandler.Object.IsAlive && weakHandler.Object.Target == inst)
                 {
                     itemToRemove = weakHandler;
                     break;
@@ -218,7 +232,7 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in _listeners)
             {
-                if (!weakHandler.Object.IsAlive)
+                if (!weakHandler.Method.IsStatic && !weakHandler.Object.IsAlive)
                 {
                     continue;
                 }
@@ -229,8 +243,13 @@ namespace Unity.Components.Events
             foreach (var weakHandler in invokeList)
             {
                 MethodInfo t = weakHandler.Method;
+                object target = weakHandler.Object.Target;
+                if (target == null && !t.IsStatic)
+                {
+                    continue; // collected since the snapshot, e.g. during an earlier handler
+                }
                 // Arguments are passed in declaration order as a two-element array.
-                t.Invoke(weakHandler.Object.Target, new object[] { a1, a2 });
+                t.Invoke(target, new object[] { a1, a2 });
             }
         }
     }
