@@ -1,5 +1,5 @@
-// The project's own framework as the game uses it: scene binding, state controllers, weak events
-// and the A* path over a GraphController's children.
+// The project's own framework as the game uses it: scene binding, state controllers, weak events,
+// the A* path over a GraphController's children and the editor's TransformsCollecter.
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -7,6 +7,7 @@ using App.Controllers;
 using App.Data;
 using App.Models;
 using Unity.Components.Scene;
+using Unity.Components.Transforms;
 using UnityEngine;
 using UnityEngine.UI;
 using Unity.Utils;
@@ -233,4 +234,20 @@ public class FrameworkTests
         Assert.Null(graph.GetPath(a, lone));
     }
 
+    [Fact]
+    public void TransformsCollecter_pairs_same_named_siblings_in_order()
+    {
+        Engine.Reset();
+        var a = new GameObject("SetVR").transform;
+        var b = new GameObject("SetPC").transform;
+        foreach (var root in new[] { a, b })
+            for (int i = 0; i < 2; i++)
+                new GameObject("Lamp").transform.parent = root;
+        b.GetChild(1).localPosition = new Vector3(1, 2, 3);
+
+        new GameObject("tool").AddComponent<TransformsCollecter>().Difference(a, b);
+
+        Assert.Null(a.GetChild(0).GetComponent<TransformsAdapter>());
+        Assert.Equal(new Vector3(1, 2, 3), a.GetChild(1).GetComponent<TransformsAdapter>().PC.Position);
+    }
 }

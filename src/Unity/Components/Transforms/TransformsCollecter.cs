@@ -32,8 +32,9 @@ namespace Unity.Components.Transforms
 			{
 				var itemPath = string.Empty;
 				GetFullPath (item, ref itemPath);
-				// Add throws if two objects share a path, for example two sibling children with
-				// the same name.
+				// Objects that share a path, for example two sibling children with the same name,
+				// get one "#" more per earlier one, so the n-th of them in A pairs with the n-th in B.
+				while (dict1.ContainsKey (itemPath)) itemPath += "#";
 				dict1.Add (itemPath, item);
 			}
 
@@ -41,6 +42,7 @@ namespace Unity.Components.Transforms
 			{
 				var itemPath = string.Empty;
 				GetFullPath (item, ref itemPath);
+				while (dict2.ContainsKey (itemPath)) itemPath += "#";
 				dict2.Add (itemPath, item);
 			}				
 
