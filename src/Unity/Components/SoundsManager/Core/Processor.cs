@@ -9,6 +9,9 @@ namespace Unity.Components.SoundsManager.Core
 {
 	internal static class Processor
 	{
+		// One generator for all sounds: a new one per call may take the same clock seed as the last.
+		private static readonly System.Random _random = new System.Random();
+
 		public static void PlaySound(AudioSource source, AudioClip clip, ClipPlayMode mode)
 		{
 
@@ -23,10 +26,9 @@ namespace Unity.Components.SoundsManager.Core
 			source.clip = clip;
 
 			if ((mode & ClipPlayMode.FromRandomPoint) == ClipPlayMode.FromRandomPoint) {
-				var r = new System.Random();
 				// The start point falls in the first half of the clip. Example: a 10 s clip starts
 				// somewhere between 0 and 5 s.
-				source.time = (float)((clip.length / 2f) * r.NextDouble());
+				source.time = (float)((clip.length / 2f) * _random.NextDouble());
 			}
 
 			source.Play();
