@@ -1,5 +1,5 @@
-// The project's own framework as the game uses it: scene binding, state controllers, weak events
-// and the A* path over a GraphController's children.
+// The project's own framework as the game uses it: scene binding, state controllers, weak events,
+// the A* path over a GraphController's children and the editor's TransformsCollecter.
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -7,6 +7,7 @@ using App.Controllers;
 using App.Data;
 using App.Models;
 using Unity.Components.Scene;
+using Unity.Components.Transforms;
 using UnityEngine;
 using UnityEngine.UI;
 using Unity.Utils;
@@ -46,8 +47,9 @@ public class FrameworkTests
 
     class Listener
     {
-        public static int DeadCalls;
+        public static int DeadCalls, StaticCalls;
         public int Changes;
+        public Listener Next;
         public ScenarioState State;
         public Item Item;
         public StateController Done;
@@ -56,6 +58,8 @@ public class FrameworkTests
         public void OnItem(Item i) { Item = i; }
         public void OnDone(StateController s) { Done = s; }
         public void OnDead() { DeadCalls++; }
+        public static void OnStatic() { StaticCalls++; }
+        public void OnDropNext() { Next = null; GC.Collect(); } // the collection comes while it runs
     }
 
     [Fact]
@@ -170,6 +174,44 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void WeakEvent_calls_a_static_listener_until_it_is_removed()
+    {
+        var m = new Model();
+        Listener.StaticCalls = 0;
+        m.Changed.AddListener(Listener.OnStatic);
+        m.Update();
+        m.Changed.RemoveListener(Listener.OnStatic);
+        m.Update();
+
+        Assert.Equal(1, Listener.StaticCalls);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static void ListenInTurn(Model m, Listener first, Listener last)
+    {
+        first.Next = new Listener();
+        m.Changed.AddListener(first.OnDropNext);
+        m.Changed.AddListener(first.Next.OnDead);
+        m.Changed.AddListener(last.OnChanged);
+    }
+
+    [Fact]
+    public void WeakEvent_skips_a_listener_collected_while_an_earlier_one_runs_and_calls_the_rest()
+    {
+        var m = new Model();
+        var first = new Listener();
+        var last = new Listener();
+        ListenInTurn(m, first, last);
+        Listener.DeadCalls = 0;
+
+        m.Update();
+
+        Assert.Equal(0, Listener.DeadCalls);
+        Assert.Equal(1, last.Changes);
+        GC.KeepAlive(first);
+    }
+
+    [Fact]
     public void AStar_through_GraphController_takes_the_shortest_way_not_the_fewest_hops()
     {
         Engine.Reset();
@@ -190,5 +232,22 @@ public class FrameworkTests
         Assert.Equal(new[] { a, c, e, d }, graph.GetPath(a, d).Select(n => n.DataNode));
         Assert.Equal(new[] { d, e, c, a }, graph.GetPath(d, a).Select(n => n.DataNode));
         Assert.Null(graph.GetPath(a, lone));
+    }
+
+    [Fact]
+    public void TransformsCollecter_pairs_same_named_siblings_in_order()
+    {
+        Engine.Reset();
+        var a = new GameObject("SetVR").transform;
+        var b = new GameObject("SetPC").transform;
+        foreach (var root in new[] { a, b })
+            for (int i = 0; i < 2; i++)
+                new GameObject("Lamp").transform.parent = root;
+        b.GetChild(1).localPosition = new Vector3(1, 2, 3);
+
+        new GameObject("tool").AddComponent<TransformsCollecter>().Difference(a, b);
+
+        Assert.Null(a.GetChild(0).GetComponent<TransformsAdapter>());
+        Assert.Equal(new Vector3(1, 2, 3), a.GetChild(1).GetComponent<TransformsAdapter>().PC.Position);
     }
 }
