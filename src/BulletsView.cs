@@ -11,6 +11,7 @@ public class BulletsView: MonoBehaviour
     public float BulletsSpeed = 200f;
     public float ChargesSpeed = 200f;
     public float ChargeLifetime = 2f;
+    public float BulletLifetime = 2f;
 
     public int MinBulletsPerShot = 5;
     public int MinChargesPerShot = 5;
@@ -98,7 +99,12 @@ public class BulletsView: MonoBehaviour
         {
             var t = mo.Object;
             var target = mo.Target;
-            if (t.position == target.position)
+            if (target == null)
+            {
+                Destroy(t.gameObject);
+                toDelete.Add(mo);
+            }
+            else if (t.position == target.position)
             {
                 if (mo.MovingFinished != null)
                 {
@@ -107,6 +113,7 @@ public class BulletsView: MonoBehaviour
                 var mover = t.gameObject.AddComponent<TargetMover>();
                 mover.SetCenter(target);
                 mover.RotationSpeed = (UnityEngine.Random.value + 0.5f) * RotationSpeed;
+                Destroy(t.gameObject, BulletLifetime);
 
                 toDelete.Add(mo);
             }
@@ -127,6 +134,12 @@ public class BulletsView: MonoBehaviour
         {
             var c = mo.Object;
             var target = mo.Target;
+            if (target == null)
+            {
+                Destroy(c.gameObject);
+                toDelete.Add(mo);
+                continue;
+            }
             if (c.position == target.position)
             {
                 if (mo.MovingFinished != null)

@@ -88,7 +88,7 @@ public class LevelController : MonoBehaviour
 
         rot = Quaternion.LookRotation(pos - p);
 
-        var go = Instantiate(Enemies[_counter % Enemies.Length], pos, rot) as GameObject;
+        var go = Instantiate(Enemies[_counter++ % Enemies.Length], pos, rot) as GameObject;
         go.transform.parent = Base.transform;
         var ec = go.GetComponent<EnemyController>();
         if (ec == null)

@@ -61,9 +61,11 @@ public class TargetsContainer : MonoBehaviour
         Log.Debug("spawning {0}/{1} from {2}", current.Count, targetsList.Count, name);
         foreach (var item in targetsList)
         {
-            if (item.name.Contains("Default"))
+            if (item.name.Contains("Default") && current.Count > 0 && !current.Contains(item))
             {
-                current[UnityEngine.Random.Range(0, current.Count)] = item;
+                var index = UnityEngine.Random.Range(0, current.Count);
+                GameObject.Destroy(current[index].gameObject);
+                current[index] = item;
             }
             if (!current.Contains(item))
             {

@@ -113,6 +113,32 @@ public class SceneComponentTests
     }
 
     [Fact]
+    public void Spawners_take_their_prefabs_in_turn_and_remove_what_they_leave()
+    {
+        var run = Load("graph");
+        // the level's first enemy splits after five seconds: the new one is of the second prefab
+        Assert.Contains("__Enemies__/Enemy2(Clone)/Label", run.Do("wait 6.5", "show"));
+
+        // a container keeps one target, its Default one, and removes the others
+        var container = Find<TargetsContainer>("Targets");
+        Assert.Equal(new[] { "DefaultTarget" }, container.TryToSpawn().Select(t => t.name));
+        run.Do("wait 0.1");
+        Assert.Equal(new[] { "DefaultTarget" }, container.GetComponentsInChildren<Target>().Select(t => t.name));
+        container.TargetsInitCount = 0;
+        Assert.Empty(container.TryToSpawn());
+
+        // bullets drawn at a target circle it for a while, then go
+        var view = new GameObject("Shots").AddComponent<BulletsView>();
+        run.Do("wait 0.1");
+        view.DrawShot(Engine.FindByPath("Ball", false).transform, null); // as a fight's view would
+        var bullets = GameObject.Find("__BulletsBase__").transform;
+        run.Do("wait 0.5");
+        Assert.Equal(5, bullets.childCount);
+        run.Do("wait 2");
+        Assert.Equal(0, bullets.childCount);
+    }
+
+    [Fact]
     public void A_pipe_level_holds_the_cache_the_editor_bakes_and_racers_keep_their_speed()
     {
         var run = Load("splines");
