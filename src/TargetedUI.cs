@@ -127,7 +127,7 @@ public class TargetedUI : ActiveComponent
 
     private void OnActivationStarted(TriggeredTarget sender)
     {
-        if (_element == null && _element != null)
+        if (_element != null)
         {
             ExecuteEvents.Execute(gameObject, _pointer, ExecuteEvents.pointerEnterHandler);
         }

@@ -26,6 +26,13 @@ public class SceneComponentTests
         Assert.True(Vector3.Distance(expected, actual) < eps, expected + " != " + actual);
     }
 
+    /// <summary>Counts pointer enters, as an element's hover highlight would take them.</summary>
+    public class Hover : MonoBehaviour, UnityEngine.EventSystems.IPointerEnterHandler
+    {
+        public int Entered;
+        public void OnPointerEnter(UnityEngine.EventSystems.PointerEventData eventData) { Entered++; }
+    }
+
     [Fact]
     public void Trigger_enter_and_exit_run_the_reactions_on_it()
     {
@@ -55,8 +62,10 @@ public class SceneComponentTests
     public void Gaze_held_long_enough_activates_a_target_and_looking_away_interrupts_it()
     {
         var run = Load("triggers");
+        var hover = Engine.FindByPath("Targets/HoldTarget", false).AddComponent<Hover>();
         run.Do("gaze Targets/HoldTarget", "wait 0.6", "gaze", "wait 0.1", "gaze Targets/HoldTarget", "wait 0.6");
         Assert.Contains("Targets/HoldTarget", run.Screen());
+        Assert.Equal(2, hover.Entered); // each activation that starts enters the UI element
         run.Do("wait 0.5");
         Assert.DoesNotContain("Targets/HoldTarget", run.Screen());
 
