@@ -89,6 +89,7 @@ public class HeadGesturesDetector:MonoBehaviour
     {
         Log.Debug("detector: enabled");
         _keys.Clear();
+        _gestureDetected = false;
         _isRecording = true;
     }
 

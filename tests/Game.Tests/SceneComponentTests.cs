@@ -1,5 +1,6 @@
 // Scene components placed in the level files of tests/Game.Tests/Scenes, loaded as the player's
 // --scene loads them: trigger reactions, hold-to-activate, path search and the spline cache.
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -145,6 +146,28 @@ public class SceneComponentTests
         Assert.Equal(5, bullets.childCount);
         run.Do("wait 2");
         Assert.Equal(0, bullets.childCount);
+    }
+
+    [Fact]
+    public void A_wait_for_a_nod_after_detection_restarts_needs_a_new_nod()
+    {
+        var run = Load("transforms", editor: true); // the detector's test mode starts detection
+        var detector = Find<HeadGesturesDetector>("Player/Head/Detector");
+        int nods = 0;
+        IEnumerator WaitForNod()
+        {
+            yield return detector.StartCoroutine(detector.WaitForGesture(HeadGesturesDetector.HeadGesture.Nod, 0));
+            nods++;
+            detector.StopDetection(); // the waiter has its nod
+        }
+        detector.StartCoroutine(WaitForNod());
+        run.Do("gaze Look/Front", "wait 1", "gaze Look/Down", "wait 0.4", "gaze Look/Front", "wait 0.5");
+        Assert.Equal(1, nods);
+
+        detector.StartDetection();
+        detector.StartCoroutine(WaitForNod());
+        run.Do("wait 0.5");
+        Assert.Equal(1, nods);
     }
 
     [Fact]
