@@ -180,9 +180,9 @@ public class OutlineEffect : MonoBehaviour
                 _effectCamera.Render();
 
                 _applyMat.SetTexture("_AlphaTex", rfd);
-                // Passing null as the target writes to the screen instead of destination, using
-                // the material with the outline texture bound.
-                Graphics.Blit(source, null as RenderTexture, _applyMat);
+                // The image goes to destination through the material with the outline texture
+                // bound.
+                Graphics.Blit(source, destination, _applyMat);
             }
             finally {
                 // Runs even if rendering throws, so the target's layers are never left on the
