@@ -80,7 +80,7 @@ public class ActivityTrigger : MonoBehaviour
                 isActive = false;
             }
 
-            if (obj.activeInHierarchy != isActive)
+            if (obj.activeSelf != isActive)
             {
                 obj.SetActive(isActive);
             }

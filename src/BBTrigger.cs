@@ -15,7 +15,7 @@ public class BBTrigger : Trigger
 
     public Vector3 WorldCenter
     {
-        get { return transform.position + Box.center; }
+        get { return transform.TransformPoint(Box.center); }
     }
 
     public Vector3 WorldSize

@@ -47,7 +47,7 @@ public class BlendTransform : MonoBehaviour
         float f = 0f;
 
         foreach (var blendNode in Nodes) {
-            if (blendNode != null) {
+            if (blendNode != null && blendNode.Object != null) {
                 f += blendNode.Weight;
             }
         }

@@ -338,7 +338,7 @@ public class CachedSpline : MonoBehaviour
     void CreateCache(Spline spline) {
         _spline = spline;
 
-        float startTime = Time.time;
+        float startTime = Time.realtimeSinceStartup;
 
 
         // Resetting _lastT lets the first CalculatePoint call at t = 0 be accepted and seed the
@@ -403,7 +403,7 @@ public class CachedSpline : MonoBehaviour
             _points[i].T = dt * i;
         }                                
 
-        Unity.Components.Logs.Log.Debug("{0} points generated in {1} ms", _points.Count, Time.time - startTime);
+        Unity.Components.Logs.Log.Debug("{0} points generated in {1} ms", _points.Count, (Time.realtimeSinceStartup - startTime) * 1000);
     }
 
     /// <summary>

@@ -41,7 +41,7 @@ public class CreepController : MonoBehaviour
         var q = Quaternion.AngleAxis(_angleOffset, Spline.GetTangentAt(T).normalized);
         transform.position = Spline.GetPositionAt(T) + _offset + (_dOffset * (q * direction));
 
-        transform.Rotate(transform.forward, Mathf.MoveTowards(_angle, 360, Time.deltaTime * 30 * Random.value));
+        transform.Rotate(Vector3.forward, Mathf.MoveTowards(_angle, 360, Time.deltaTime * 30 * Random.value));
         if (_angle >= 360)
         {
             _angle = 0;

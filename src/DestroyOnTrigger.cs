@@ -29,7 +29,7 @@ public class DestroyOnTrigger : MonoBehaviour
     {
         if (_subscribed)
         {
-            _ttarget.enabled = false;
+            _ttarget.OnActivated.RemoveListener(OnActivated);
             _subscribed = false;
         }
     }

@@ -19,7 +19,7 @@ public class GlobalSettings
 			writer.WriteValue((bool)value ? 1 : 0);
 		}
 		public override object ReadJson(Newtonsoft.Json.JsonReader reader, System.Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer) {
-			return (string.Equals(reader.Value.ToString(), "1"));
+			return (string.Equals(reader.Value.ToString(), "1") || true.Equals(reader.Value));
 		}
 		public override bool CanConvert(System.Type objectType) { return (objectType == typeof(bool)); }
 	}
