@@ -1,5 +1,6 @@
 // Scene components placed in the level files of tests/Game.Tests/Scenes, loaded as the player's
 // --scene loads them: trigger reactions, hold-to-activate, path search and the spline cache.
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,6 +25,13 @@ public class SceneComponentTests
     static void Near(Vector3 expected, Vector3 actual, float eps = 0.05f)
     {
         Assert.True(Vector3.Distance(expected, actual) < eps, expected + " != " + actual);
+    }
+
+    /// <summary>Counts pointer enters, as an element's hover highlight would take them.</summary>
+    public class Hover : MonoBehaviour, UnityEngine.EventSystems.IPointerEnterHandler
+    {
+        public int Entered;
+        public void OnPointerEnter(UnityEngine.EventSystems.PointerEventData eventData) { Entered++; }
     }
 
     [Fact]
@@ -55,8 +63,10 @@ public class SceneComponentTests
     public void Gaze_held_long_enough_activates_a_target_and_looking_away_interrupts_it()
     {
         var run = Load("triggers");
+        var hover = Engine.FindByPath("Targets/HoldTarget", false).AddComponent<Hover>();
         run.Do("gaze Targets/HoldTarget", "wait 0.6", "gaze", "wait 0.1", "gaze Targets/HoldTarget", "wait 0.6");
         Assert.Contains("Targets/HoldTarget", run.Screen());
+        Assert.Equal(2, hover.Entered); // each activation that starts enters the UI element
         run.Do("wait 0.5");
         Assert.DoesNotContain("Targets/HoldTarget", run.Screen());
 
@@ -110,6 +120,54 @@ public class SceneComponentTests
         var nodes = board.GetComponentsInChildren<GraphNode>();
         Assert.Equal(9, nodes.Length);
         Assert.Equal(5, board.GetPath(nodes[0], nodes[8]).Length);
+    }
+
+    [Fact]
+    public void Spawners_take_their_prefabs_in_turn_and_remove_what_they_leave()
+    {
+        var run = Load("graph");
+        // the level's first enemy splits after five seconds: the new one is of the second prefab
+        Assert.Contains("__Enemies__/Enemy2(Clone)/Label", run.Do("wait 6.5", "show"));
+
+        // a container keeps one target, its Default one, and removes the others
+        var container = Find<TargetsContainer>("Targets");
+        Assert.Equal(new[] { "DefaultTarget" }, container.TryToSpawn().Select(t => t.name));
+        run.Do("wait 0.1");
+        Assert.Equal(new[] { "DefaultTarget" }, container.GetComponentsInChildren<Target>().Select(t => t.name));
+        container.TargetsInitCount = 0;
+        Assert.Empty(container.TryToSpawn());
+
+        // bullets drawn at a target circle it for a while, then go
+        var view = new GameObject("Shots").AddComponent<BulletsView>();
+        run.Do("wait 0.1");
+        view.DrawShot(Engine.FindByPath("Ball", false).transform, null); // as a fight's view would
+        var bullets = GameObject.Find("__BulletsBase__").transform;
+        run.Do("wait 0.5");
+        Assert.Equal(5, bullets.childCount);
+        run.Do("wait 2");
+        Assert.Equal(0, bullets.childCount);
+    }
+
+    [Fact]
+    public void A_wait_for_a_nod_after_detection_restarts_needs_a_new_nod()
+    {
+        var run = Load("transforms", editor: true); // the detector's test mode starts detection
+        var detector = Find<HeadGesturesDetector>("Player/Head/Detector");
+        int nods = 0;
+        IEnumerator WaitForNod()
+        {
+            yield return detector.StartCoroutine(detector.WaitForGesture(HeadGesturesDetector.HeadGesture.Nod, 0));
+            nods++;
+            detector.StopDetection(); // the waiter has its nod
+        }
+        detector.StartCoroutine(WaitForNod());
+        run.Do("gaze Look/Front", "wait 1", "gaze Look/Down", "wait 0.4", "gaze Look/Front", "wait 0.5");
+        Assert.Equal(1, nods);
+
+        detector.StartDetection();
+        detector.StartCoroutine(WaitForNod());
+        run.Do("wait 0.5");
+        Assert.Equal(1, nods);
     }
 
     [Fact]
