@@ -53,6 +53,25 @@ public class SplineTests
     }
 
     [Fact]
+    public void Uniform_resamples_the_nodes_and_samples_the_new_curve_afresh()
+    {
+        Engine.Reset();
+        foreach (var closed in new[] { false, true })
+        {
+            var w = Widget(Bend);
+            var s = new Spline(w.transform) { Closed = closed };
+            s.RebuildCurve();
+            s.Uniform(0.001f, 10);
+            // open: one segment per pair of nodes, ending at the last node; closed: one per node, back to the first
+            int segments = closed ? s.Nodes.Count : s.Nodes.Count - 1;
+            Assert.Equal(segments * (s.Division + 1), s.Cache.Count);
+            Near(s.Nodes[0].position, s.Cache[0].position);
+            Near(s.Nodes[closed ? 0 : s.Nodes.Count - 1].position, s.Cache[s.Cache.Count - 1].position);
+            Assert.NotEqual(s.Nodes[0].position, s.Nodes[s.Nodes.Count - 1].position); // a closed curve's end is its start, not one more node
+        }
+    }
+
+    [Fact]
     public void Spline_normal_is_a_unit_side_vector_also_where_the_path_climbs_straight_up()
     {
         Engine.Reset();

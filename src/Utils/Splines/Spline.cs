@@ -63,10 +63,10 @@ namespace Utils.Splines {
     
         /// <summary>
         /// Replaces the nodes with points spaced along the current curve. It walks t from 0 to 1 in
-        /// steps of step, keeps each sample that is at least distance from the last kept one,
-        /// always adds the curve's end, then destroys the old node objects and creates one new
-        /// child per kept point. A step of 0.0001 means about ten thousand samples. With fewer than
-        /// two nodes nothing changes.
+        /// steps of step, keeps each sample that is at least distance from the last kept one, adds
+        /// an open curve's end (a closed one ends at its start), then destroys the old node objects
+        /// and creates one new child per kept point. A step of 0.0001 means about ten thousand
+        /// samples. With fewer than two nodes nothing changes.
         /// </summary>
         public void Uniform(float step, float distance) {
             if (_nodes.Count < 2) {
@@ -90,7 +90,7 @@ namespace Utils.Splines {
     
             // end
             Vector3 end = GetPositionAt(1);
-            if (previous != end) { positions.Add(end); }
+            if (previous != end && !_closed) { positions.Add(end); }
     
             foreach (Transform node in _nodes) {
                 // DestroyImmediate removes the children at once, so the UpdateCurve inside
@@ -106,7 +106,7 @@ namespace Utils.Splines {
                 AddPoint(position);
             }
     
-            Rebuild();
+            RebuildCurve();
         }
     
         /// <summary>
