@@ -276,8 +276,8 @@ namespace Utils.Splines {
         /// <summary>
         /// Returns the unit side vector Cross(tangent, worldUp). When the tangent lies within about
         /// 8 degrees of worldUp or its opposite (|dot| &gt; 0.99), that product is nearly zero. In
-        /// that case a perpendicular is built from the tangent's absolute components: the smallest
-        /// component is zeroed and the other two are swapped, with one of them negated.
+        /// that case a perpendicular is built from the tangent: the component smallest in absolute
+        /// value is zeroed and the other two are swapped, with one of them negated.
         /// </summary>
         public Vector3 GetNormalAt(float t, Vector3 worldUp)
         {
@@ -294,16 +294,16 @@ namespace Utils.Splines {
                 if (newUp.x <= newUp.y &&
                     newUp.x <= newUp.z)
                 {
-                    return new Vector3(0, -newUp.z, newUp.y);
+                    return new Vector3(0, -tangent.z, tangent.y);
                 }
 
                 if (newUp.y <= newUp.x &&
                     newUp.y <= newUp.z)
                 {
-                    return new Vector3(-newUp.z, 0, newUp.x);
+                    return new Vector3(-tangent.z, 0, tangent.x);
                 }
 
-                return new Vector3(-newUp.y, newUp.x, 0);
+                return new Vector3(-tangent.y, tangent.x, 0);
             }
 
             return Vector3.Cross(tangent, worldUp).normalized;

@@ -2,9 +2,9 @@
  * Places an object on the inner wall of a tube. T picks a point along the pipe's cached path and
  * Angle picks a direction around it. The object moves out from the centre line by the pipe radius
  * and faces along the path. Time is stored on a 0–1000 scale for the Inspector slider and exposed
- * as T in [0, 1]. UpdateTransform reuses the spline point while T is unchanged, and group
- * subclasses override it to drive their children. Start finds a pipe if none is set, places the
- * object, then raises Started, which PipeCircle waits for.
+ * as T in [0, 1]. In play mode UpdateTransform reuses the spline point while T and the spline are
+ * unchanged, and group subclasses override it to drive their children. Start finds a pipe if none
+ * is set, places the object, then raises Started, which PipeCircle waits for.
  */
 using System;
 using UnityEngine;
@@ -89,6 +89,11 @@ namespace Utils.Splines.Pipes
         private float _cachedT = float.MinValue;
 
         /// <summary>
+        /// The spline the cached point was taken from.
+        /// </summary>
+        private CachedSpline _cachedSpline;
+
+        /// <summary>
         /// The first placement runs before _started is set, so Started means the object has been
         /// placed once.
         /// </summary>
@@ -115,17 +120,17 @@ namespace Utils.Splines.Pipes
         public static List<PipeObject> GetChildObjects(PipeObject obj) {
             var res = new List<PipeObject>();
             // GetComponentsInChildren also returns the object itself and every deeper descendant,
-            // so the object is removed; the children of nested groups are included too.
+            // so only the direct children are kept; a nested group places its own children.
             res.AddRange(obj.transform.GetComponentsInChildren<PipeObject>());
-            res.TryRemove(obj);
+            res.RemoveAll(child => child.transform.parent != obj.transform);
             return res;
         }
 
         protected List<PipeObject> Children {
             get {
-                // Built on first use and never refreshed, so children added or removed later are
-                // not seen.
-                if (_children == null) {
+                // Built on first use in play mode; in the editor it is read again each time, so
+                // children added or deleted there are seen.
+                if (_children == null || !Application.isPlaying) {
                     _children = GetChildObjects(this);
                 }
                 return _children;
@@ -149,10 +154,12 @@ namespace Utils.Splines.Pipes
         /// </summary>
         public void CalculateTransformCached(CachedSpline spline, float t, float angle, 
             float radius, out Vector3 position, out Quaternion rotation) {
-            // The stored point is keyed on t alone; float.MinValue as the start value forces the
-            // first lookup.
-            if (_cachedPoint == null || _cachedT != t) {
+            // The stored point is keyed on t and the spline, and in the editor, where the spline
+            // may be baked again, it is looked up each time; float.MinValue as the start value
+            // forces the first lookup.
+            if (_cachedPoint == null || _cachedT != t || _cachedSpline != spline || !Application.isPlaying) {
                 _cachedT = t;
+                _cachedSpline = spline;
                 _cachedPoint = GetSplinePoint(spline, t);
             }
             UpdateTR(_cachedPoint, angle, radius, out position, out rotation);
