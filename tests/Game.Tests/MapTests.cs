@@ -172,7 +172,12 @@ public class MapTests
         var tree = M.MetaModel.Tree;
         var items = tree.RootNode.MetaObject.Data.Items;
         items.Add(tree.Rows.SelectMany(row => row).SelectMany(n => n.MetaObject.Data.Items).First(i => !items.Contains(i)));
-        var offered = Enumerable.Range(0, 10).SelectMany(i => { tree.OnRootUpdated.Invoke(); return M.MetaModel.AvailableItems.Select(a => a.Data); }).ToList();
+        var offered = new System.Collections.Generic.List<ItemData>();
+        for (int i = 0; i < 10; i++)
+        {
+            tree.OnRootUpdated.Invoke(); // as the map does on each new root
+            offered.AddRange(M.MetaModel.AvailableItems.Select(a => a.Data));
+        }
         Assert.Contains(items[2], offered);
     }
 }
