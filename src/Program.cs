@@ -264,7 +264,7 @@ public class Program : MonoBehaviour
 
         // If configs/config.json cannot be read, a default Config is returned together with false;
         // callers here ignore the flag.
-        if (ResourcesManager.Resources.LoadNotBakedText("configs/config.json", out content))
+        if (ResourcesManager.Resources.LoadNotBakedText(GlobalSettings.CONFIG_FILE, out content))
         {
             config = JsonConvert.DeserializeObject<Config>(content, GlobalSettings.SerializerSettings);
             return true;
