@@ -37,7 +37,7 @@ public class AimWatcher : MonoBehaviour
             {
                 targetExist = true;;
                 var d = Vector3.Distance(transform.position, hit.collider.transform.position);
-                var aptarget = hit.collider.gameObject.GetComponent<AimTrigger>() as AimTrigger;
+                var aptarget = hit.collider.gameObject.GetComponent<AimTrigger>();
 
                 if (aptarget != _currentTarget && _currentTarget != null)
                 {

@@ -54,7 +54,7 @@ public class LevelController : MonoBehaviour
         if (TimerLabel != null)
         {
             var a = Time.realtimeSinceStartup;
-            var t = string.Format("{0:00}:{1:00}:{2:00}", (int)(a / 60), (int)(Mathf.FloorToInt(a % 60)), (int)((a - (int)a) * 100));
+            var t = string.Format("{0:00}:{1:00}:{2:00}", (int)(a / 60), Mathf.FloorToInt(a % 60), (int)((a - (int)a) * 100));
             TimerLabel.text = t;
         }
     }

@@ -23,7 +23,7 @@ public static class UnityUtils
     /// </summary>
     public static GameObject CloneUIElement(GameObject original)
     {
-        var clone = (GameObject)Object.Instantiate(original);
+        var clone = Object.Instantiate(original);
         clone.name = original.name;
         clone.transform.SetParent(original.transform.parent, false);
         clone.transform.localPosition = original.transform.localPosition;
