@@ -330,14 +330,10 @@ public class Assistant : ActiveComponent
         // if this user has never heard it.
         if (action.ExecType == AssistantExecutionType.AlwaysMediumOncePerUserOther)
         {
-            var allow = Logic.IsTutorial(_model);
-
-            if (allow)
+            if (Logic.IsTutorial(_model))
                 return false;
 
-            allow = Logic.IsMedium(_model);
-
-            if (allow)
+            if (Logic.IsMedium(_model))
                 return true;
 
             return !IsPlayedForThisUser(action);

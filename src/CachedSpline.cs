@@ -324,8 +324,7 @@ public class CachedSpline : MonoBehaviour
     /// <param name="splineWidget">Additional scene spline
     /// </param>
     public void CreateCache(SplineWidget splineWidget) {
-        var spline = splineWidget;
-        CreateCache(spline.Spline);
+        CreateCache(splineWidget.Spline);
     }
 
     /// <summary>
@@ -419,8 +418,7 @@ public class CachedSpline : MonoBehaviour
         if (a == null || b == null) {
             return 0f;
         }
-        float angle = Vector3.Angle(a.tangent, b.tangent);
-        return angle;
+        return Vector3.Angle(a.tangent, b.tangent);
     }
 
     /// <summary>

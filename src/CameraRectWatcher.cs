@@ -53,10 +53,6 @@ public class CameraRectWatcher : MonoBehaviour
 
     bool IsIntersects(Vector3 position)
     {
-        var dir = (position - CameraRect.position).normalized;
-        var checkRotation = Quaternion.LookRotation(dir);
-        var rot = CameraRect.rotation;
-
         var p = UnityUtils.GetCanvasCoordinated(CameraRect, position, false);
         return ActiveRect.rect.Contains(p);
     }

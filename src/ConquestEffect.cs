@@ -49,10 +49,9 @@ public class ConquestEffect : MonoBehaviour
 
 	private Vector3[] GetPointsOnSphere(int nPoints)
 	{
-		float _nPoints = (float)nPoints;
 		Vector3[] points = new Vector3[nPoints];
 		float inc = Mathf.PI * (3f - Mathf.Sqrt(5f));
-		float off = 2f / _nPoints;
+		float off = 2f / nPoints;
 		float x;
 		float y;
 		float z;
@@ -72,8 +71,6 @@ public class ConquestEffect : MonoBehaviour
 
 	private void Update()
 	{
-		var lazyDelete = true;
-
 		foreach (var u in _units)
 		{
 			var inner = u.Direction * RadiusInner + Target.position;

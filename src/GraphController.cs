@@ -132,11 +132,10 @@ public class GraphController : MonoBehaviour
             for (int k = 0; k < size; k++)
             {
                 List<GraphNode> v = nodes[j, k].OutLinks;
-                GraphNode[,] ar = nodes;
-                TryAdd(v, Get(ar, j + 1, k));
-                TryAdd(v, Get(ar, j - 1, k));
-                TryAdd(v, Get(ar, j, k + 1));
-                TryAdd(v, Get(ar, j, k - 1));
+                TryAdd(v, Get(nodes, j + 1, k));
+                TryAdd(v, Get(nodes, j - 1, k));
+                TryAdd(v, Get(nodes, j, k + 1));
+                TryAdd(v, Get(nodes, j, k - 1));
             }
         }
         RebuildGraph();
