@@ -40,14 +40,14 @@ public class DelayedRotation : MonoBehaviour
 
 		var core = RotationInitiator;
 		var pLL = LLMarker.position;
-		var pTL = RTMarker.position;
+		var pTR = RTMarker.position;
 
 		var v = _originalForward;
 
 		var forwardLL = Vector3.Normalize(new Vector3(pLL.x, core.position.y, pLL.z) - core.position);
 		_hAngleLimit = Vector3.Angle(v, forwardLL);
 
-		var forwardTR = Vector3.Normalize(new Vector3(core.position.x, pTL.y, pTL.z) - core.position);
+		var forwardTR = Vector3.Normalize(new Vector3(core.position.x, pTR.y, pTR.z) - core.position);
 		_vAngleLimit = Vector3.Angle(v, forwardTR);
 	}
 

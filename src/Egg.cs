@@ -12,8 +12,8 @@ public class Egg : MonoBehaviour
     void Start()
     {
         // The trigger's entry event runs the same code as a mouse click.
-        var o = Scene.GetOrCreate<AimTrigger>(gameObject);
-        o.OnEnter.AddListener((s) => { OnMouseDown(); });
+        var trigger = Scene.GetOrCreate<AimTrigger>(gameObject);
+        trigger.OnEnter.AddListener((s) => { OnMouseDown(); });
     }
 
     void OnMouseDown()
@@ -25,11 +25,11 @@ public class Egg : MonoBehaviour
             // last egg clicked
             var top = transform.parent.GetComponent<MeshRenderer>();
             if (top != null) {
-                var resourceIsTrapped = Resources.Load("Egg/egg") as Texture2D;
-                if (resourceIsTrapped != null && top.material != null) {
+                var texture = Resources.Load("Egg/egg") as Texture2D;
+                if (texture != null && top.material != null) {
                     // Reading material gives the parent renderer its own material instance, so
                     // only that renderer changes.
-                    top.material.mainTexture = resourceIsTrapped;
+                    top.material.mainTexture = texture;
                 }
             }
         }
