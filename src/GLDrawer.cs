@@ -49,7 +49,7 @@ public class GLDrawer : UnityEngine.MonoBehaviour
         }
     }
 
-    private List<Square> _ob = new List<Square>();
+    private List<Square> _squares = new List<Square>();
 
     static void CreateLineMaterial()
     {
@@ -68,7 +68,7 @@ public class GLDrawer : UnityEngine.MonoBehaviour
     public Square Draw(UnityEngine.Vector3 pos, float size, UnityEngine.Color c)
     {
         var square = new Square(pos, size, c);
-        _ob.Add(square);
+        _squares.Add(square);
         return square;
     }
 
@@ -102,7 +102,7 @@ public class GLDrawer : UnityEngine.MonoBehaviour
 
         // Draw lines
         UnityEngine.GL.Begin(UnityEngine.GL.LINES);
-        foreach (var v in _ob)
+        foreach (var v in _squares)
         {
             // GL.LINES consumes vertices in pairs, so each edge sends both of its ends: eight
             // vertices per square.
@@ -133,7 +133,7 @@ public class GLDrawer : UnityEngine.MonoBehaviour
 
         UnityEngine.GL.PopMatrix();
 
-        _ob.Clear();
+        _squares.Clear();
     }
 
     /// <summary>

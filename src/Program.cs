@@ -310,9 +310,9 @@ public class Program : MonoBehaviour
 
         // A temporary GameObject hosts the loader, and the callback destroys it whether the
         // download succeeded or failed.
-        HTTP.HTTPLoader _HTTPLoader = HTTP.HTTPLoader.Create(new GameObject("downloader"));
+        HTTP.HTTPLoader httpLoader = HTTP.HTTPLoader.Create(new GameObject("downloader"));
 
-        GSLoader gsLoader = new GSLoader(_HTTPLoader);
+        GSLoader gsLoader = new GSLoader(httpLoader);
         gsLoader.LoadAllSheets(cfg.StaticDataSheetID, (json, success) =>
         {
             if (success)
@@ -328,7 +328,7 @@ public class Program : MonoBehaviour
                 Log.Debug("error");
             }
 
-            UnityEngine.Object.DestroyImmediate(_HTTPLoader.gameObject);
+            UnityEngine.Object.DestroyImmediate(httpLoader.gameObject);
         });
     }
 
