@@ -63,22 +63,22 @@ namespace Unity.Components.Transforms
         // Check transform
 		void GetDifference(Transform transform1, Transform transform2)
 		{
-			// Despite their names, these flags are true when the values differ.
-			bool posEquals = false;
-			bool rotEquals = false;
-			bool scaleEquals = false;
+			// These flags are true when the values differ.
+			bool posDiffers = false;
+			bool rotDiffers = false;
+			bool scaleDiffers = false;
 
 			// Unity's == and != on Vector3 and Quaternion compare with a small tolerance, so tiny
 			// float drift does not count as a difference.
-			if (transform1.localPosition != transform2.localPosition) posEquals = true;
-			if (transform1.localRotation != transform2.localRotation) rotEquals = true;
-			if (transform1.localScale != transform2.localScale) scaleEquals = true;
+			if (transform1.localPosition != transform2.localPosition) posDiffers = true;
+			if (transform1.localRotation != transform2.localRotation) rotDiffers = true;
+			if (transform1.localScale != transform2.localScale) scaleDiffers = true;
 
-			if (posEquals || rotEquals || scaleEquals) 
+			if (posDiffers || rotDiffers || scaleDiffers) 
 			{
 					Log.Debug (
 					"{0} <-> {1}: pos={2} rot={3} scale={4}",
-						transform1.name, transform2.name, posEquals, rotEquals, scaleEquals);
+						transform1.name, transform2.name, posDiffers, rotDiffers, scaleDiffers);
 
 				var o = transform1.gameObject;
 				var adapter = o.GetComponent<TransformsAdapter> ();
