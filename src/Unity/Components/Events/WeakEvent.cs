@@ -118,15 +118,15 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in invokeList)
             {
-                MethodInfo t = weakHandler.Method;
+                MethodInfo method = weakHandler.Method;
                 object target = weakHandler.Object.Target;
-                if (target == null && !t.IsStatic)
+                if (target == null && !method.IsStatic)
                 {
                     continue; // collected since the snapshot, e.g. during an earlier handler
                 }
                 // Called through reflection with no arguments; an exception thrown by the handler
                 // arrives wrapped in a TargetInvocationException and stops the remaining handlers.
-                t.Invoke(target, null);
+                method.Invoke(target, null);
             }
         }
     }
@@ -180,15 +180,15 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in invokeList)
             {
-                MethodInfo t = weakHandler.Method;
+                MethodInfo method = weakHandler.Method;
                 object target = weakHandler.Object.Target;
-                if (target == null && !t.IsStatic)
+                if (target == null && !method.IsStatic)
                 {
                     continue; // collected since the snapshot, e.g. during an earlier handler
                 }
                 // The argument is boxed into an object array; the same snapshot and reflection
                 // rules as the parameterless Invoke apply.
-                t.Invoke(target, new object[] { a });
+                method.Invoke(target, new object[] { a });
             }
         }
     }
@@ -242,14 +242,14 @@ namespace Unity.Components.Events
 
             foreach (var weakHandler in invokeList)
             {
-                MethodInfo t = weakHandler.Method;
+                MethodInfo method = weakHandler.Method;
                 object target = weakHandler.Object.Target;
-                if (target == null && !t.IsStatic)
+                if (target == null && !method.IsStatic)
                 {
                     continue; // collected since the snapshot, e.g. during an earlier handler
                 }
                 // Arguments are passed in declaration order as a two-element array.
-                t.Invoke(target, new object[] { a1, a2 });
+                method.Invoke(target, new object[] { a1, a2 });
             }
         }
     }

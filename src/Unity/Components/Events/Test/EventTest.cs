@@ -11,36 +11,36 @@ namespace Unity.Components.Events.Test
 
     public class EventTest : MonoBehaviour
     {
-        private Father f;
+        private Father father;
 
         private Child[] children;
 
         public void Start()
         {
-            f = new Father();
+            father = new Father();
 
             int n = 2;
 
             children = new Child[n];
             for (int i = 0; i < n; i++)
             {
-                var z = new Child();
+                var child = new Child();
 
-                z.Init(f);
+                child.Init(father);
 
-                children[i] = z;
+                children[i] = child;
             }
 
-            f.Event.Invoke();
-            f.EventString.Invoke("SOME_STRING");
+            father.Event.Invoke();
+            father.EventString.Invoke("SOME_STRING");
         }
 
         private void OnGUI()
         {
             if (GUILayout.Button("invoke"))
             {
-                f.Event.Invoke();
-                f.EventString.Invoke("SOME_STRING");
+                father.Event.Invoke();
+                father.EventString.Invoke("SOME_STRING");
             }
 
             if (GUILayout.Button("clear gc"))
