@@ -132,9 +132,9 @@ namespace Utils.Splines {
             UpdateCurve();
         }
     
-        public void AddPoint(Vector3 pisition) {
+        public void AddPoint(Vector3 position) {
             Transform newNodeTransform = CreateSplineNodeTransform();
-            newNodeTransform.position = pisition;
+            newNodeTransform.position = position;
             UpdateCurve();
         }
     
@@ -491,13 +491,13 @@ namespace Utils.Splines {
         /// </summary>
         /// <returns>The cycled index.</returns>
         /// <param name="index">Index.</param>
-        /// <param name="arrayLendth">Array lendth (nodes.Count - 1, as array in c# begins with 0!).</param>
-        private int GetCycledIndex(int index, int arrayLendth) {
-            // Wraps by one lap only: with 4 nodes (arrayLendth 3), -1 becomes 3, 4 becomes 0 and 5
+        /// <param name="arrayLength">Array length (nodes.Count - 1, as array in c# begins with 0!).</param>
+        private int GetCycledIndex(int index, int arrayLength) {
+            // Wraps by one lap only: with 4 nodes (arrayLength 3), -1 becomes 3, 4 becomes 0 and 5
             // becomes 1. Callers pass offsets from -1 to +2 only, which always stay within one
             // lap.
-            if (index < 0) { return arrayLendth - Mathf.Abs(index) + 1; }
-            if (index > arrayLendth) { return index - arrayLendth - 1; }
+            if (index < 0) { return arrayLength - Mathf.Abs(index) + 1; }
+            if (index > arrayLength) { return index - arrayLength - 1; }
             return index;
         }
     

@@ -13,7 +13,7 @@ namespace Unity.Components.Scene
         /// Target to sync
         /// </summary>
         [HideInInspector]
-        public Transform Destionation;
+        public Transform Destination;
 
         /// <summary>
         /// Source to sync from
@@ -25,7 +25,7 @@ namespace Unity.Components.Scene
         /// </summary>
         public void Sync()
         {
-            Destionation = transform;
+            Destination = transform;
             Log.Debug("syncing...");
             var dict = new Dictionary<string, Transform>();
 
@@ -37,7 +37,7 @@ namespace Unity.Components.Scene
             }
 
             Log.Debug("found {0} records for sync", dict.Count);
-            var destChildren = UnityUtils.GetChildren(Destionation);
+            var destChildren = UnityUtils.GetChildren(Destination);
             foreach (var child in destChildren)
             {
                 Sync(child, dict);
