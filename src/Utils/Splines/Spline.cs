@@ -234,7 +234,7 @@ namespace Utils.Splines {
                 segmentType = SplineSegmentType.Last;
             }
     
-            Vector3 vel = CalculateVelocity(
+            return CalculateVelocity(
                 half,
                 _nodes[prev2Index].position,
                 _nodes[prevIndex].position,
@@ -242,8 +242,6 @@ namespace Utils.Splines {
                 _nodes[next2Index].position,
                 segmentType
             );
-    
-            return vel;
         }
     
         /// <summary>
@@ -585,9 +583,7 @@ namespace Utils.Splines {
             Vector3 C = mCurrent;
             
 
-            Vector3 D = (3 * A * t2 + 2 * B * t + C);
-
-            return D;
+            return 3 * A * t2 + 2 * B * t + C;
         }
     }
 }

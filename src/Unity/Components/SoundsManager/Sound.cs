@@ -170,7 +170,7 @@ namespace Unity.Components.SoundsManager
             GameObject go;
             if (position.HasValue && _3dPrototype != null)
             {
-                go = Object.Instantiate(_3dPrototype) as GameObject;
+                go = Object.Instantiate(_3dPrototype);
                 go.name = name;
                 go.SetActive(true);
             }

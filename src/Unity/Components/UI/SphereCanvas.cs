@@ -44,11 +44,10 @@ namespace Unity.Components.UI
 
         Item CreateItem(Vector3 worldPos, Transform uiObject)
         {
-            Item i = new Item() {
+            return new Item() {
                     WorldPosition = worldPos,
                     UIElement = uiObject
                     };
-            return i;
         }
 
          public void AddOnLookPoint(Transform worldObject, Transform uiObject)
