@@ -17,7 +17,7 @@ namespace Utils.Splines.Pipes
         [Range(0, 360)]
         public float AngleRange = 90;
 
-        [Range(0, 1000f)]
+        [Range(0, T_SCALE)]
         public float ChildDistance;
 
         /// <summary>
