@@ -201,11 +201,11 @@ namespace Utils.Splines {
             // Clamping just inside 0..1 keeps the segment index below the last node; t = 1 would
             // make nextIndex equal to Count and index past the end.
             float passedArg = Mathf.Clamp(t, 0.0001f, 0.9999f);
-            // With 5 nodes and t = 0.6, half is 2.4, so the segment runs from node 2 to node 3
+            // With 5 nodes and t = 0.6, scaledValue is 2.4, so the segment runs from node 2 to node 3
             // with a local parameter of 0.4.
-            float half = (_nodes.Count -1) * passedArg;
-            int index = (int)half;
-            half = half - index;
+            float scaledValue = (_nodes.Count -1) * passedArg;
+            int index = (int)scaledValue;
+            scaledValue = scaledValue - index;
     
             int prevIndex = index;
             int nextIndex = index + 1;
@@ -235,7 +235,7 @@ namespace Utils.Splines {
             }
     
             return CalculateVelocity(
-                half,
+                scaledValue,
                 _nodes[prev2Index].position,
                 _nodes[prevIndex].position,
                 _nodes[nextIndex].position,
@@ -447,9 +447,9 @@ namespace Utils.Splines {
                 return _nodes[0].position;
             }
     
-            float half = (_nodes.Count - 1) * t;
-            int index1 = Mathf.FloorToInt(half);
-            half = half - index1;
+            float scaledValue = (_nodes.Count - 1) * t;
+            int index1 = Mathf.FloorToInt(scaledValue);
+            scaledValue = scaledValue - index1;
     
             int prevIndex = index1;
             int nextIndex = index1 + 1;
@@ -475,7 +475,7 @@ namespace Utils.Splines {
             }
     
             return CalculateHermitePointData(
-              half,
+              scaledValue,
               _nodes[prev2Index].position,
               _nodes[prevIndex].position,
               _nodes[nextIndex].position,

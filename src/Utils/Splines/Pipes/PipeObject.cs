@@ -220,8 +220,8 @@ namespace Utils.Splines.Pipes
         {
             // Each object is placed from its own current fields; children of groups may also be
             // moved by their group's call.
-            PipeObject[] children = FindObjectsOfType<PipeObject>();
-            foreach (PipeObject obj in children) {
+            PipeObject[] objects = FindObjectsOfType<PipeObject>();
+            foreach (PipeObject obj in objects) {
                 obj.UpdateTransform();
             }
         }
