@@ -132,9 +132,9 @@ namespace Utils.Splines {
             UpdateCurve();
         }
     
-        public void AddPoint(Vector3 pisition) {
+        public void AddPoint(Vector3 position) {
             Transform newNodeTransform = CreateSplineNodeTransform();
-            newNodeTransform.position = pisition;
+            newNodeTransform.position = position;
             UpdateCurve();
         }
     
@@ -201,11 +201,11 @@ namespace Utils.Splines {
             // Clamping just inside 0..1 keeps the segment index below the last node; t = 1 would
             // make nextIndex equal to Count and index past the end.
             float passedArg = Mathf.Clamp(t, 0.0001f, 0.9999f);
-            // With 5 nodes and t = 0.6, half is 2.4, so the segment runs from node 2 to node 3
+            // With 5 nodes and t = 0.6, scaledValue is 2.4, so the segment runs from node 2 to node 3
             // with a local parameter of 0.4.
-            float half = (_nodes.Count -1) * passedArg;
-            int index = (int)half;
-            half = half - index;
+            float scaledValue = (_nodes.Count -1) * passedArg;
+            int index = (int)scaledValue;
+            scaledValue = scaledValue - index;
     
             int prevIndex = index;
             int nextIndex = index + 1;
@@ -234,16 +234,14 @@ namespace Utils.Splines {
                 segmentType = SplineSegmentType.Last;
             }
     
-            Vector3 vel = CalculateVelocity(
-                half,
+            return CalculateVelocity(
+                scaledValue,
                 _nodes[prev2Index].position,
                 _nodes[prevIndex].position,
                 _nodes[nextIndex].position,
                 _nodes[next2Index].position,
                 segmentType
             );
-    
-            return vel;
         }
     
         /// <summary>
@@ -449,9 +447,9 @@ namespace Utils.Splines {
                 return _nodes[0].position;
             }
     
-            float half = (_nodes.Count - 1) * t;
-            int index1 = Mathf.FloorToInt(half);
-            half = half - index1;
+            float scaledValue = (_nodes.Count - 1) * t;
+            int index1 = Mathf.FloorToInt(scaledValue);
+            scaledValue = scaledValue - index1;
     
             int prevIndex = index1;
             int nextIndex = index1 + 1;
@@ -477,7 +475,7 @@ namespace Utils.Splines {
             }
     
             return CalculateHermitePointData(
-              half,
+              scaledValue,
               _nodes[prev2Index].position,
               _nodes[prevIndex].position,
               _nodes[nextIndex].position,
@@ -491,13 +489,13 @@ namespace Utils.Splines {
         /// </summary>
         /// <returns>The cycled index.</returns>
         /// <param name="index">Index.</param>
-        /// <param name="arrayLendth">Array lendth (nodes.Count - 1, as array in c# begins with 0!).</param>
-        private int GetCycledIndex(int index, int arrayLendth) {
-            // Wraps by one lap only: with 4 nodes (arrayLendth 3), -1 becomes 3, 4 becomes 0 and 5
+        /// <param name="arrayLength">Array length (nodes.Count - 1, as array in c# begins with 0!).</param>
+        private int GetCycledIndex(int index, int arrayLength) {
+            // Wraps by one lap only: with 4 nodes (arrayLength 3), -1 becomes 3, 4 becomes 0 and 5
             // becomes 1. Callers pass offsets from -1 to +2 only, which always stay within one
             // lap.
-            if (index < 0) { return arrayLendth - Mathf.Abs(index) + 1; }
-            if (index > arrayLendth) { return index - arrayLendth - 1; }
+            if (index < 0) { return arrayLength - Mathf.Abs(index) + 1; }
+            if (index > arrayLength) { return index - arrayLength - 1; }
             return index;
         }
     
@@ -585,9 +583,7 @@ namespace Utils.Splines {
             Vector3 C = mCurrent;
             
 
-            Vector3 D = (3 * A * t2 + 2 * B * t + C);
-
-            return D;
+            return 3 * A * t2 + 2 * B * t + C;
         }
     }
 }
