@@ -13,18 +13,18 @@ namespace System.Reflection
     [AttributeUsage(AttributeTargets.Assembly)]
     public class AssemblyBranchVersion : Attribute
     { 
-        private String _b;
+        private String _branch;
 
         public AssemblyBranchVersion(String branch)
         {
-            _b = branch;
+            _branch = branch;
         }
 
         public String Branch
         {
             get
             {
-                return _b;
+                return _branch;
             }
         }
     }
@@ -52,18 +52,18 @@ namespace System.Reflection
     [AttributeUsage(AttributeTargets.Assembly)]
     public class AssemblyDataVersion : Attribute
     {
-        private String _v;
+        private String _version;
 
         public AssemblyDataVersion(String version)
         {
-            _v = version;
+            _version = version;
         }
 
         public String Version
         {
             get
             {
-                return _v;
+                return _version;
             }
         }
     }
@@ -74,17 +74,17 @@ namespace System.Reflection
     [AttributeUsage(AttributeTargets.Assembly)]
     public class AssemblyShortTitle: Attribute
     {
-        private String _d;
+        private String _shortTitle;
         public AssemblyShortTitle(String shortDescription)
         {
-            _d = shortDescription;
+            _shortTitle = shortDescription;
         }
 
         public String ShortTitle
         {
             get
             {
-                return _d;
+                return _shortTitle;
             }
         }
     }
