@@ -23,16 +23,16 @@ namespace Components.ParticleScaler
             _renderer = renderer;
 
             var currentLengthScale = _renderer.lengthScale;
-            var currentVelocity = _renderer.velocityScale;
+            var currentVelocityScale = _renderer.velocityScale;
             var currentScale = _renderer.transform.lossyScale;
 
             _kLengthScale = currentLengthScale / currentScale.x;
             // Example: velocityScale 0.2 at x scale 1 gives a ratio of 0.2, which becomes 0.6 at x
             // scale 3.
-            _kVelocityScale = currentVelocity / currentScale.x;
+            _kVelocityScale = currentVelocityScale / currentScale.x;
 
             _defaultLengthScale = currentLengthScale;
-            _defaultVelocityScale = currentVelocity;
+            _defaultVelocityScale = currentVelocityScale;
         }
 
         public void RevertParameters()
