@@ -9,14 +9,14 @@ namespace App.Controllers.Meta
 {
     public static class MetaTreeGenerator
     {
-        public static MetaTree Generate() // step 1
+        public static MetaTree Generate()
         {
             var tree = new MetaTree();
             Generate(ref tree);
             return tree;
         }
 
-        public static void Generate(ref MetaTree tree) // step 1
+        public static void Generate(ref MetaTree tree)
         {
             tree.RootNode = new Node();
             tree.Rows.Add(new List<Node>());
@@ -75,7 +75,7 @@ namespace App.Controllers.Meta
 
         public static void ClearUnreachableNodes(
             MetaTree tree,
-            Node fromNode) // step 3.1
+            Node fromNode)
         {
             tree.RecentlyRemoved.Clear();
 
@@ -101,7 +101,7 @@ namespace App.Controllers.Meta
 
         public static void UpdateRootNode(
             MetaTree tree,
-            Node newRoot) // step 3.2
+            Node newRoot)
         {
             tree.RootNode = newRoot;
             for (int i = 0; i < tree.Rows.Count; i++)
@@ -132,7 +132,7 @@ namespace App.Controllers.Meta
 
         public static void AddRow(
             MetaTree tree,
-            int count) // step 2
+            int count)
         {
             var bot = tree.Rows[tree.Rows.Count - 1];
             tree.Rows.Add(GenerateRow(count));
