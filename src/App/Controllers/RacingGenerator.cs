@@ -435,7 +435,7 @@ namespace App.Controllers
                 }
             }
 
-            if (p.PathComplexity == 60 || p.PathComplexity == 30)
+            if (p.PathComplexity == Data.TreeGenerationParams.PATH_HARD || p.PathComplexity == Data.TreeGenerationParams.PATH_MEDIUM)
             {
                 List<int> bonuses = new List<int>();
                 List<int> emptys = new List<int>();
@@ -465,11 +465,11 @@ namespace App.Controllers
                 }
 
                 int upCount = 0;
-                if (p.PathComplexity == 30)
+                if (p.PathComplexity == Data.TreeGenerationParams.PATH_MEDIUM)
                 {
                     upCount = genP.BonusesPermutationsMedium;
                 }
-                else if (p.PathComplexity == 60)
+                else if (p.PathComplexity == Data.TreeGenerationParams.PATH_HARD)
                 {
                     upCount = genP.BonusesPermutationsHard;
                 }
@@ -854,11 +854,11 @@ namespace App.Controllers
 
             if (type == Data.RacingObjectType.SpeedBonus)
             {
-                if (_dynParams.PathComplexity == 60)
+                if (_dynParams.PathComplexity == Data.TreeGenerationParams.PATH_HARD)
                 {
                     obj.SegmentsToDelete = _params.SpeedBonusRemovedSegmentsCountHard;
                 }
-                else if (_dynParams.PathComplexity == 30)
+                else if (_dynParams.PathComplexity == Data.TreeGenerationParams.PATH_MEDIUM)
                 {
                     obj.SegmentsToDelete = _params.SpeedBonusRemovedSegmentsCountMedium;
                 }

@@ -304,9 +304,9 @@ namespace App.Controllers.Meta
             foreach (var blank in blanksList)
             {
                 if (Random.value < _p.ChanceFor2ndLineMedPaths)
-                    branches[blank].P1 = 30;
+                    branches[blank].P1 = TreeGenerationParams.PATH_MEDIUM;
                 else
-                    branches[blank].P1 = 0;
+                    branches[blank].P1 = TreeGenerationParams.PATH_EASY;
             }
         }
 

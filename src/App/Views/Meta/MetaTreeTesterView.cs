@@ -193,11 +193,11 @@ namespace App.Views.Meta
 
         private Color GetBranchColor(int p1)
         {
-            if (p1<30)
+            if (p1<Data.TreeGenerationParams.PATH_MEDIUM)
             {
                 return Color.green;
             }               
-            if (p1 < 60)
+            if (p1 < Data.TreeGenerationParams.PATH_HARD)
             {
                 return Color.yellow;
             }

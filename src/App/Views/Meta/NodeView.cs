@@ -224,12 +224,12 @@ namespace App.Views.Meta
 
 		private Material GetBranchMaterial(int p1)
 		{
-			if (p1 < 30)
+			if (p1 < Data.TreeGenerationParams.PATH_MEDIUM)
 			{
 				return _treeView.EasyRoadMaterial;
 			}
 			
-			if (p1 < 60)
+			if (p1 < Data.TreeGenerationParams.PATH_HARD)
 			{
 				return _treeView.MediumRoadMaterial;	
 			}
