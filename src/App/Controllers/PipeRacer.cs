@@ -241,7 +241,7 @@ namespace App.Controllers
             foreach (var mesh in meshes)
                 mesh.enabled = false;
             var obj = SceneFactory.InstantiateOrPrimitive("Racing/projectile");
-            obj.name = "projectile_spawned";
+            obj.name = Projectile.SPAWNED_ROJECTILE_NAME;
             Projectile proj = Scene.GetOrCreate<Projectile>(obj);
             proj.ParentHashCode = robj.GetHashCode();
             proj.Pipe = Pipe;

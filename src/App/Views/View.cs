@@ -102,13 +102,13 @@ namespace App.Views
 
 			if(Debug.isDebugBuild && Input.GetKeyDown(KeyCode.F7))
 			{
-				var racingObj = GameObject.Find("__racing_objects__");
+				var racingObj = GameObject.Find(Controllers.Racing.RacingController.CONTAINER_OBJECT_NAME);
 				if(racingObj != null)
 				{
 					racingObj.SetActive(!racingObj.activeInHierarchy);
 				}
 
-				var pipe = GameObject.Find("__pipe__");
+				var pipe = GameObject.Find(Controllers.Racing.RacingController.PIPE_OBJECT_NAME);
 				if(pipe != null)
 				{
 					bool enabled = false;
