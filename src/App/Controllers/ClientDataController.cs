@@ -25,8 +25,7 @@ namespace App.Controllers
                 try
                 {
                     Log.Debug("loaded: {0}", data);
-                    var dmodel = JsonConvert.DeserializeObject<PersistentModel>(data, GlobalSettings.SerializerSettings);
-                    return dmodel;
+                    return JsonConvert.DeserializeObject<PersistentModel>(data, GlobalSettings.SerializerSettings);
                 }
                 catch
                 {

@@ -43,8 +43,7 @@ namespace App.Controllers
 		
         public static bool IsFirstLaunchEver(Model m)
         {
-            bool result = m.PersistentModel.LaunchNumber < 2;
-            return result;
+            return m.PersistentModel.LaunchNumber < 2;
         }
 
         public static bool IsRestarted(Model m)

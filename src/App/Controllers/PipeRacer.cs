@@ -611,8 +611,7 @@ namespace App.Controllers
         private float GetScore()
         {
             float idealRidingTime = this.CachedSpline.Length / GenerationParams.AverageSpeed;
-            float score = _result.Realtime / idealRidingTime;
-            return score;
+            return _result.Realtime / idealRidingTime;
         }
 
         private float GetInitialOutrunTime()

@@ -358,8 +358,7 @@ namespace App.Controllers
 
                 foreach (var emptyT in emptyTs)
                 {
-                    Models.RacingObject v = null;
-                    v = new Models.RacingObject();
+                    Models.RacingObject v = new Models.RacingObject();
                     v.Type = Data.RacingObjectType.Projectiles;
                     toAdd.Add(v);
                     v.T = emptyT;
@@ -503,14 +502,13 @@ namespace App.Controllers
             
             Dictionary<Data.RacingObjectType, int> factDestr = GetFactDistriburion(length, distr);
 
-            var resD = factDestr;
-            var res = GetDistributionByTypeRules(length, resD);
+            var res = GetDistributionByTypeRules(length, factDestr);
             
             for (int i = 0; i < objects.Count; i++)
             {
                 objects[i].Type = res[i];
             }
-            return resD;
+            return factDestr;
         }
 
         /// <summary>
@@ -702,8 +700,7 @@ namespace App.Controllers
                 // makes up the count.
                 int add = selectedIndex+1;
                 
-                bool contains = false;
-                contains = available.Contains(add);
+                bool contains = available.Contains(add);
                 
                 if (!contains)
                 {

@@ -35,7 +35,7 @@ namespace App.Controllers.Meta
             while (m.SpecialObjects.Count < p.SpecialTypes.Count && m.SpecialObjects.Count < _availableRows)
             {
                 var type = p.SpecialTypes[m.SpecialObjects.Count];
-                var success = m.SpecialObjects.TryAdd(Random.Range(_startIndex, _endIndex), type);
+                m.SpecialObjects.TryAdd(Random.Range(_startIndex, _endIndex), type);
             }
 
             foreach (var obj in m.SpecialObjects)
@@ -47,7 +47,7 @@ namespace App.Controllers.Meta
             UpdateIndices(p.FogStartIndex, p.MaxRows);
             while (m.RowsWithDoubleFog.Count < p.RowsWithDoubleFog && m.RowsWithDoubleFog.Count < _availableRows)
             {
-                var success = m.RowsWithDoubleFog.TryAdd(Random.Range(_startIndex, _endIndex));
+                m.RowsWithDoubleFog.TryAdd(Random.Range(_startIndex, _endIndex));
             }
 
             foreach (var row in m.RowsWithDoubleFog)
@@ -59,7 +59,7 @@ namespace App.Controllers.Meta
             UpdateIndices(p.VirusStartIndex, p.MaxRows);
             while (m.RowsWithDoubleVirus.Count < p.RowsWithDoubleVirus && m.RowsWithDoubleVirus.Count < _availableRows)
             {
-                var success = m.RowsWithDoubleVirus.TryAdd(Random.Range(_startIndex, _endIndex));
+                m.RowsWithDoubleVirus.TryAdd(Random.Range(_startIndex, _endIndex));
             }
 
             foreach (var row in m.RowsWithDoubleVirus)
@@ -525,9 +525,7 @@ namespace App.Controllers.Meta
         {
             var d = average - value;
 
-            var result = (count * d) / (count - 1);
-
-            return result;
+            return (count * d) / (count - 1);
         }
 
 		// метод возвращает лучшую комбинацию вариаций с минимальным разбросом и отклонением
