@@ -67,14 +67,14 @@ namespace App.Controllers
 			}
 		}
 
-		void OnStateChanged(Data.ScenarioState o, Data.ScenarioState n)
+		void OnStateChanged(Data.ScenarioState oldState, Data.ScenarioState newState)
 		{
 			StateController state;
-			if (_sceneControllers.TryGetValue(o, out state))
+			if (_sceneControllers.TryGetValue(oldState, out state))
 			{
 				state.Disable();
 			}
-			if (_sceneControllers.TryGetValue(n, out state))
+			if (_sceneControllers.TryGetValue(newState, out state))
 			{
 				state.Enable();
 			}

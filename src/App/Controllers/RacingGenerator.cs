@@ -683,9 +683,9 @@ namespace App.Controllers
 
             for (int i = 0; i < gates1_2; i++)
             {
-                int ttt = Mathf.RoundToInt(step * i);
-                firstGenerated.Add(ttt);
-                available.Remove(ttt);
+                int anchorTick = Mathf.RoundToInt(step * i);
+                firstGenerated.Add(anchorTick);
+                available.Remove(anchorTick);
             }
 
             List<int> secondGenerated = new List<int>();

@@ -152,11 +152,11 @@ namespace App.Stats
             var isw = gr.IsWin;
             // For example, a won game produces a name like GameResult:win:{...} with value 1,
             // while a defeat uses def and value 0.
-            var value = string.Format("GameResult:{0}:{1}", isw ? "win" : "def", jsonString);
+            var eventName = string.Format("GameResult:{0}:{1}", isw ? "win" : "def", jsonString);
 
-            Log.Debug(value);
+            Log.Debug(eventName);
             
-            CustomEvent(value, isw ? 1 : 0);
+            CustomEvent(eventName, isw ? 1 : 0);
         }
 
         /// <summary>

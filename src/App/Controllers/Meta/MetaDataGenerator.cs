@@ -267,9 +267,9 @@ namespace App.Controllers.Meta
                 }
             }
 
-            var randomIndex = indecies.GetRandomItem();
-            indecies.Remove(randomIndex);
-            return randomIndex.Type;
+            var randomItem = indecies.GetRandomItem();
+            indecies.Remove(randomItem);
+            return randomItem.Type;
         }
 
         /// <summary>
@@ -370,14 +370,14 @@ namespace App.Controllers.Meta
                 doubleVirusChance = true;
             }
 
-            var fogCounter = 0;
+            var virusCounter = 0;
 
             do
             {
                 foreach (var node in nodes)
                 {
                     var chance = _p.SecondVirusChance;
-                    if (fogCounter == 0)
+                    if (virusCounter == 0)
                     {
                         if (node.MetaObject.WithFog)
                         {
@@ -393,8 +393,8 @@ namespace App.Controllers.Meta
                     if (proceed && !node.MetaObject.WithVirus)
                     {
                         node.MetaObject.WithVirus = true;
-                        fogCounter += 1;
-                        if (requiredObjects == fogCounter)
+                        virusCounter += 1;
+                        if (requiredObjects == virusCounter)
                             return;
                     }
                 }

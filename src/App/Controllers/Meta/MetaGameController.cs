@@ -153,19 +153,19 @@ namespace App.Controllers.Meta
 
         private void StartRacing()
         {
-            GameStep j = new GameStep();
-            j.Node = _model.MetaModel.RootCandidate;
-            j.Branch = _model.MetaModel.BranchToCandidate;
-            j.NodeWithFog = _model.MetaModel.RootCandidate.MetaObject.WithFog;
-            j.NodeWithVirus =
+            GameStep step = new GameStep();
+            step.Node = _model.MetaModel.RootCandidate;
+            step.Branch = _model.MetaModel.BranchToCandidate;
+            step.NodeWithFog = _model.MetaModel.RootCandidate.MetaObject.WithFog;
+            step.NodeWithVirus =
             _model.MetaModel.RootCandidate.MetaObject.WithVirus;
 
             GameStep lastStep = null;
             if (_model.GameplaySteps.Count > 0)
                 lastStep = _model.GameplaySteps.Peek();
 
-            j.RacingParams = GenerateRacingPrams(j.Branch, lastStep);
-            _model.GameplaySteps.Push(j);
+            step.RacingParams = GenerateRacingPrams(step.Branch, lastStep);
+            _model.GameplaySteps.Push(step);
 
             FireStateDone();
         }

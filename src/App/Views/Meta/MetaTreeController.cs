@@ -62,10 +62,10 @@ namespace App.Views.Meta
         {
             MetaTreeGenerator.ClearUnreachableNodes(_tree, root);
 
-            var maxRows = Logic.GetRowSize(_model, _tree, _tree.Rows.Count);
-            if (maxRows > 0)
+            var rowSize = Logic.GetRowSize(_model, _tree, _tree.Rows.Count);
+            if (rowSize > 0)
             {
-                MetaTreeGenerator.AddRow(_tree, maxRows);
+                MetaTreeGenerator.AddRow(_tree, rowSize);
                 _metaGen.FillMetaData(_tree.Rows.Count - 1);
             }
 

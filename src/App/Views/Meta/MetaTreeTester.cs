@@ -85,13 +85,13 @@ namespace App.Views.Meta
             Log.Debug("game over");
         }
 
-        private IEnumerator MoveCamera(bool j)
+        private IEnumerator MoveCamera(bool jump)
         {
             Vector3 v3 = _testerView.ClickedTransform.position;
             Transform t = Camera.main.transform;
             Vector3 or = t.position;
             Vector3 tar = new Vector3(or.x, v3.y, or.z);
-            yield return StartCoroutine(DrawVisual(j, t, tar));
+            yield return StartCoroutine(DrawVisual(jump, t, tar));
         }
 
         private IEnumerator DrawVisual(bool jump, Transform o, Vector3 t)

@@ -236,15 +236,15 @@ namespace App.Views.Meta
 	            return;
 	        }
 
-	        foreach (var nodeView in _clickedNode.Node.Next)
+	        foreach (var branch in _clickedNode.Node.Next)
 	        {
-	            var view = GetNode(nodeView.Destination);
+	            var view = GetNode(branch.Destination);
 	            _drawer.Draw(view.transform.position, 65, Color.green);
 	        }
 
-            foreach (var nodeView in _tree.AccessibleFromRoot)
+            foreach (var node in _tree.AccessibleFromRoot)
 	        {
-	            var view = GetNode(nodeView);
+	            var view = GetNode(node);
 	            _drawer.Draw(view.transform.position, 85, Color.yellow);
 	        }
 

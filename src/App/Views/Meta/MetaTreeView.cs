@@ -270,9 +270,9 @@ namespace App.Views.Meta
             {
                 var nodeView = nodeViewPair.Value;
                 nodeView.Next.Clear();
-                foreach (var node in nodeView.Node.Next)
+                foreach (var branch in nodeView.Node.Next)
                 {
-                    nodeView.Next.Add(_viewModel.Nodes[node.Destination]);
+                    nodeView.Next.Add(_viewModel.Nodes[branch.Destination]);
                 }
                 nodeView.CreateLines();
             }
@@ -422,10 +422,10 @@ namespace App.Views.Meta
             NodeView finalNodeView;
             if (finalNode != null && _viewModel.Nodes.TryGetValue(finalNode,out finalNodeView))
             {
-                foreach (var startNode in finalNode.FromOthers)
+                foreach (var inBranch in finalNode.FromOthers)
                 {
                     NodeView startNodeView;
-                    if (_viewModel.Nodes.TryGetValue(startNode.Start, out startNodeView))
+                    if (_viewModel.Nodes.TryGetValue(inBranch.Start, out startNodeView))
                     {
                         startNodeView.DestroyLines();
                         startNodeView.CreateLines();
