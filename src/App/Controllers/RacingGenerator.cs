@@ -358,8 +358,7 @@ namespace App.Controllers
 
                 foreach (var emptyT in emptyTs)
                 {
-                    Models.RacingObject v = null;
-                    v = new Models.RacingObject();
+                    Models.RacingObject v = new Models.RacingObject();
                     v.Type = Data.RacingObjectType.Projectiles;
                     toAdd.Add(v);
                     v.T = emptyT;
@@ -435,7 +434,7 @@ namespace App.Controllers
                 }
             }
 
-            if (p.PathComplexity == 60 || p.PathComplexity == 30)
+            if (p.PathComplexity == Data.TreeGenerationParams.PATH_HARD || p.PathComplexity == Data.TreeGenerationParams.PATH_MEDIUM)
             {
                 List<int> bonuses = new List<int>();
                 List<int> emptys = new List<int>();
@@ -465,11 +464,11 @@ namespace App.Controllers
                 }
 
                 int upCount = 0;
-                if (p.PathComplexity == 30)
+                if (p.PathComplexity == Data.TreeGenerationParams.PATH_MEDIUM)
                 {
                     upCount = genP.BonusesPermutationsMedium;
                 }
-                else if (p.PathComplexity == 60)
+                else if (p.PathComplexity == Data.TreeGenerationParams.PATH_HARD)
                 {
                     upCount = genP.BonusesPermutationsHard;
                 }
@@ -503,14 +502,13 @@ namespace App.Controllers
             
             Dictionary<Data.RacingObjectType, int> factDestr = GetFactDistriburion(length, distr);
 
-            var resD = factDestr;
-            var res = GetDistributionByTypeRules(length, resD);
+            var res = GetDistributionByTypeRules(length, factDestr);
             
             for (int i = 0; i < objects.Count; i++)
             {
                 objects[i].Type = res[i];
             }
-            return resD;
+            return factDestr;
         }
 
         /// <summary>
@@ -685,9 +683,9 @@ namespace App.Controllers
 
             for (int i = 0; i < gates1_2; i++)
             {
-                int ttt = Mathf.RoundToInt(step * i);
-                firstGenerated.Add(ttt);
-                available.Remove(ttt);
+                int anchorTick = Mathf.RoundToInt(step * i);
+                firstGenerated.Add(anchorTick);
+                available.Remove(anchorTick);
             }
 
             List<int> secondGenerated = new List<int>();
@@ -702,8 +700,7 @@ namespace App.Controllers
                 // makes up the count.
                 int add = selectedIndex+1;
                 
-                bool contains = false;
-                contains = available.Contains(add);
+                bool contains = available.Contains(add);
                 
                 if (!contains)
                 {
@@ -854,11 +851,11 @@ namespace App.Controllers
 
             if (type == Data.RacingObjectType.SpeedBonus)
             {
-                if (_dynParams.PathComplexity == 60)
+                if (_dynParams.PathComplexity == Data.TreeGenerationParams.PATH_HARD)
                 {
                     obj.SegmentsToDelete = _params.SpeedBonusRemovedSegmentsCountHard;
                 }
-                else if (_dynParams.PathComplexity == 30)
+                else if (_dynParams.PathComplexity == Data.TreeGenerationParams.PATH_MEDIUM)
                 {
                     obj.SegmentsToDelete = _params.SpeedBonusRemovedSegmentsCountMedium;
                 }

@@ -35,7 +35,7 @@ namespace App.Controllers.Meta
             while (m.SpecialObjects.Count < p.SpecialTypes.Count && m.SpecialObjects.Count < _availableRows)
             {
                 var type = p.SpecialTypes[m.SpecialObjects.Count];
-                var success = m.SpecialObjects.TryAdd(Random.Range(_startIndex, _endIndex), type);
+                m.SpecialObjects.TryAdd(Random.Range(_startIndex, _endIndex), type);
             }
 
             foreach (var obj in m.SpecialObjects)
@@ -47,7 +47,7 @@ namespace App.Controllers.Meta
             UpdateIndices(p.FogStartIndex, p.MaxRows);
             while (m.RowsWithDoubleFog.Count < p.RowsWithDoubleFog && m.RowsWithDoubleFog.Count < _availableRows)
             {
-                var success = m.RowsWithDoubleFog.TryAdd(Random.Range(_startIndex, _endIndex));
+                m.RowsWithDoubleFog.TryAdd(Random.Range(_startIndex, _endIndex));
             }
 
             foreach (var row in m.RowsWithDoubleFog)
@@ -59,7 +59,7 @@ namespace App.Controllers.Meta
             UpdateIndices(p.VirusStartIndex, p.MaxRows);
             while (m.RowsWithDoubleVirus.Count < p.RowsWithDoubleVirus && m.RowsWithDoubleVirus.Count < _availableRows)
             {
-                var success = m.RowsWithDoubleVirus.TryAdd(Random.Range(_startIndex, _endIndex));
+                m.RowsWithDoubleVirus.TryAdd(Random.Range(_startIndex, _endIndex));
             }
 
             foreach (var row in m.RowsWithDoubleVirus)
@@ -267,9 +267,9 @@ namespace App.Controllers.Meta
                 }
             }
 
-            var randomIndex = indecies.GetRandomItem();
-            indecies.Remove(randomIndex);
-            return randomIndex.Type;
+            var randomItem = indecies.GetRandomItem();
+            indecies.Remove(randomItem);
+            return randomItem.Type;
         }
 
         /// <summary>
@@ -304,9 +304,9 @@ namespace App.Controllers.Meta
             foreach (var blank in blanksList)
             {
                 if (Random.value < _p.ChanceFor2ndLineMedPaths)
-                    branches[blank].P1 = 30;
+                    branches[blank].P1 = TreeGenerationParams.PATH_MEDIUM;
                 else
-                    branches[blank].P1 = 0;
+                    branches[blank].P1 = TreeGenerationParams.PATH_EASY;
             }
         }
 
@@ -370,14 +370,14 @@ namespace App.Controllers.Meta
                 doubleVirusChance = true;
             }
 
-            var fogCounter = 0;
+            var virusCounter = 0;
 
             do
             {
                 foreach (var node in nodes)
                 {
                     var chance = _p.SecondVirusChance;
-                    if (fogCounter == 0)
+                    if (virusCounter == 0)
                     {
                         if (node.MetaObject.WithFog)
                         {
@@ -393,8 +393,8 @@ namespace App.Controllers.Meta
                     if (proceed && !node.MetaObject.WithVirus)
                     {
                         node.MetaObject.WithVirus = true;
-                        fogCounter += 1;
-                        if (requiredObjects == fogCounter)
+                        virusCounter += 1;
+                        if (requiredObjects == virusCounter)
                             return;
                     }
                 }
@@ -525,9 +525,7 @@ namespace App.Controllers.Meta
         {
             var d = average - value;
 
-            var result = (count * d) / (count - 1);
-
-            return result;
+            return (count * d) / (count - 1);
         }
 
 		// метод возвращает лучшую комбинацию вариаций с минимальным разбросом и отклонением

@@ -193,11 +193,11 @@ namespace App.Views.Meta
 
         private Color GetBranchColor(int p1)
         {
-            if (p1<30)
+            if (p1<Data.TreeGenerationParams.PATH_MEDIUM)
             {
                 return Color.green;
             }               
-            if (p1 < 60)
+            if (p1 < Data.TreeGenerationParams.PATH_HARD)
             {
                 return Color.yellow;
             }
@@ -236,15 +236,15 @@ namespace App.Views.Meta
 	            return;
 	        }
 
-	        foreach (var nodeView in _clickedNode.Node.Next)
+	        foreach (var branch in _clickedNode.Node.Next)
 	        {
-	            var view = GetNode(nodeView.Destination);
+	            var view = GetNode(branch.Destination);
 	            _drawer.Draw(view.transform.position, 65, Color.green);
 	        }
 
-            foreach (var nodeView in _tree.AccessibleFromRoot)
+            foreach (var node in _tree.AccessibleFromRoot)
 	        {
-	            var view = GetNode(nodeView);
+	            var view = GetNode(node);
 	            _drawer.Draw(view.transform.position, 85, Color.yellow);
 	        }
 
